@@ -65,6 +65,7 @@ public class CommunicationHandler : MonoBehaviour, IChatClientListener
 
         communicationClient = new ChatClient(this, ConnectionProtocol.Udp);
 		if(debug) Debug.Log("Chat instance set!");
+		if(GameState.EnableChat) Connect();
 	}
 
 	public bool paused = false;
@@ -275,8 +276,11 @@ public class CommunicationHandler : MonoBehaviour, IChatClientListener
 					RepPointAdded(packet);
 				}
 				break;
-			// Removed reputation points are received but no event is raised.
 			case "REP_POINT_REMOVED":
+				if(RepPointRemoved != null)
+				{
+					RepPointRemoved(packet);
+				}
 				break;
 			case "BUSY":
 				if(Busy != null)

@@ -334,12 +334,11 @@ public class CommunicationUIHandler : MonoBehaviour
 
 	public void BlockUser(CommunicationPacket packet)
 	{
-		// Blocking only adds to the session list and sends a denial. GameState.NotBusy is not
-		// called here, unlike a plain denial.
 		GameState.BlockedUsers.Add(packet.SourcePlayerId);
 		CommunicationHandler.Instance.SendPrivateRaceDenied(packet.SourcePlayerId);
 		UIController.Instance.yesNoBox.SetActive(false);
 		UIController.Instance.PopMessage("User blocked for this game session. They will receive a message that you are busy if they contact you again.", true);
+		GameState.NotBusy();
 	}
 
 	public void PrivateRaceDenied(CommunicationPacket packet)

@@ -69,6 +69,14 @@ public class DataLoggerScreen : MonoBehaviour
         }
     }
 
+    void OnEnable()
+    {
+        if(GameState.LastDataLog != null)
+        {
+            Populate(GameState.LastDataLog);
+        }
+    }
+
     /// <summary>
     /// timerNumber must be a valid index into both the lockup and timing arrays.
     /// </summary>

@@ -129,7 +129,7 @@ public class DynoRoomScreen : MonoBehaviour {
 	
 	/// <summary>
 	/// option indexes both cost arrays (0..2); runs is the number of dyno runs added on success.
-	/// Any status other than OK is treated as too little gold.
+	/// Any status other than COMPLETE is treated as too little gold.
 	/// </summary>
 	private void BuyOption(int option, int runs)
 	{
@@ -142,7 +142,7 @@ public class DynoRoomScreen : MonoBehaviour {
 		
 		PurchaseStatus status = Purchase.ItemForGold(cost);
 		
-		if (status == PurchaseStatus.OK)
+		if (status == PurchaseStatus.COMPLETE)
 		{
 			GameState.AddDynoRuns(runs);
 			startButton.SetActive(true);
@@ -205,7 +205,7 @@ public class DynoRoomScreen : MonoBehaviour {
 		
 		// The vehicle comes from Resources by its resourceName; the prefab must have
 		// AxisCarController, MobileCarControllerProxy, SoundController, Drivetrain,
-		// ApplyVehicleStyle and a "RearWheelContact" child, or the lines below throw.
+		// VehicleStyle and a "RearWheelContact" child, or the lines below throw.
 		vehicle = (GameObject) Instantiate (Resources.Load (GameState.CurrentVehicle.resourceName));
 		this.vehicleRigidbody = vehicle.GetComponent<Rigidbody>();
 		Vehicle vehicleBase = Vehicle.GetByResourceName(GameState.CurrentVehicle.resourceName);
@@ -234,11 +234,11 @@ public class DynoRoomScreen : MonoBehaviour {
 		
 		GameState.CurrentVehicle.LoadUserData(GameState.CurrentVehicleResourceId);
 		
-		ApplyVehicleStyle style = vehicle.GetComponent<ApplyVehicleStyle>();
+		VehicleStyle style = vehicle.GetComponent<VehicleStyle>();
 		style.showScoop = GameState.CurrentVehicle.hasBlower;
 		style.showWheelieBars = GameState.CurrentVehicle.hasWheelieBar;
 
-		style.SetAccessories(Style.Translate(style, GameState.CurrentVehicle));
+		style.SetAccessories();
 		
 		Transform tmp = vehicle.transform.FindChild("RearWheelContact");
 		// Moves the car so its rear wheel contact sits exactly on the roller contact point. The

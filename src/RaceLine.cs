@@ -1,9 +1,16 @@
 using UnityEngine;
 
-public class RaceLine : MonoBehaviour {
+public class RaceLine : MonoBehaviour, IListItem {
     public Race race;
 
     public UILabel name, wager, type, dial;
+
+    public void SetData(object dataObject) {
+        if (dataObject is Race) {
+            SetData((Race)dataObject);
+        }
+    }
+    public void IsActive() { }
 
     public void SetData(Race race) {
         this.race = race;

@@ -1,0 +1,8 @@
+public enum ModificationType {
+    NONE,
+    ENGINE,
+    POWER_ADDER,
+    DRIVETRAIN,
+    TIRES,
+    BODY
+}

@@ -1,0 +1,6 @@
+public enum PurchaseStatus
+{
+	COMPLETE,
+	INSUFFICIENT_FUNDS,
+	ERROR
+}

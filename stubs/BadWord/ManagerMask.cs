@@ -1,0 +1,16 @@
+// Stand-in for Crosstales BadWord (chat filter): ManagerMask, which checks a search runs.
+using System;
+
+namespace Crosstales.BadWord
+{
+    [Flags]
+    public enum ManagerMask
+    {
+        None = 0,
+        BadWord = 1,
+        Domain = 2,
+        Capitalization = 4,
+        Punctuation = 8,
+        All = BadWord | Domain | Capitalization | Punctuation,
+    }
+}
