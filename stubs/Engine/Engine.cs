@@ -222,15 +222,16 @@ namespace UnityEngine
 			c.waitUntil = c.routine.Current is WaitForSeconds wait ? Time.timeAsDouble + wait.seconds : Time.timeAsDouble + 1e-9;
 		}
 
-		/// <summary>Calls a method of the component by name (public or not, declared on any base type);
-		/// false when it has none. A string argument is converted to the parameter's type; an exception
+		/// <summary>Calls a method of the component by name (public or not, declared on any base type;
+		/// optional parameters take their defaults); false when it has none. A string argument is converted to the parameter's type; an exception
 		/// thrown by the script is logged, as the engine does.</summary>
 		internal static bool Call(Component target, string name, object arg)
 		{
 			MethodInfo method = Find(target.GetType(), name, arg != null);
 			if (method == null) return false;
 			ParameterInfo[] ps = method.GetParameters();
-			object[] args = ps.Length == 0 ? null : new[] { Convert(arg, ps[0].ParameterType) };
+			object[] args = new object[ps.Length];
+			for (int i = 0; i < ps.Length; i++) args[i] = i == 0 && arg != null ? Convert(arg, ps[0].ParameterType) : ps[i].DefaultValue;
 			try
 			{
 				object result = method.Invoke(target, args);
@@ -258,8 +259,10 @@ namespace UnityEngine
 			for (Type t = type; t != null && found == null; t = t.BaseType)
 			{
 				MethodInfo[] candidates = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethod).ToArray();
-				found = candidates.FirstOrDefault(m => m.GetParameters().Length == (withArg ? 1 : 0)) ?? candidates.FirstOrDefault(m => m.GetParameters().Length == 0);
+					.Where(m => m.Name == name && !m.IsGenericMethod && m.GetParameters().Count(p => !p.IsOptional) <= 1).ToArray();
+				found = candidates.FirstOrDefault(m => m.GetParameters().Length == (withArg ? 1 : 0))
+					?? candidates.FirstOrDefault(m => m.GetParameters().Count(p => !p.IsOptional) == (withArg ? 1 : 0))
+					?? candidates.FirstOrDefault(m => m.GetParameters().All(p => p.IsOptional));
 			}
 			methods[key] = found;
 			return found;

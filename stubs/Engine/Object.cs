@@ -7,6 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -73,8 +74,9 @@ namespace UnityEngine
 			return copy;
 		}
 
-		/// <summary>Clones the hierarchy under original (every component and field); references that point
-		/// inside the hierarchy are re-pointed at the clones.</summary>
+		/// <summary>Clones the hierarchy under original (every component and field; arrays, lists and
+		/// [Serializable] classes by value, as the engine serializes them); references that point inside the
+		/// hierarchy, delegates of serialized classes included, are re-pointed at the clones.</summary>
 		static GameObject Clone(GameObject original)
 		{
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
@@ -130,6 +132,15 @@ namespace UnityEngine
 		static object Remap(object value, Dictionary<Object, Object> map)
 		{
 			if (value is Object o) return map.TryGetValue(o, out Object m) ? m : o;
+			if (value is Delegate d && d.Target is Object owner && map.TryGetValue(owner, out Object rebound))
+				return Delegate.CreateDelegate(d.GetType(), rebound, d.Method);
+			if (value != null && value.GetType().IsClass && value.GetType().IsSerializable && !(value is string) && value.GetType().Assembly != typeof(object).Assembly)
+			{
+				object copy = RuntimeHelpers.GetUninitializedObject(value.GetType());
+				foreach (FieldInfo f in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					f.SetValue(copy, Remap(f.GetValue(value), map));
+				return copy;
+			}
 			if (value is Array a)
 			{
 				Array copy = (Array)a.Clone();
