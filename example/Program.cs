@@ -55,6 +55,21 @@ public static class Program
 		return 0;
 	}
 
+	/// <summary>An active object by name, or by a path of names below it; a number picks a child by index.</summary>
+	static GameObject Find(string path)
+	{
+		string[] parts = path.Split('/');
+		GameObject found = GameObject.Find(parts[0]);
+		for (int i = 1; i < parts.Length && found != null; i++)
+		{
+			Transform child = int.TryParse(parts[i], out int index)
+				? (index < found.transform.childCount ? found.transform.GetChild(index) : null)
+				: found.transform.Find(parts[i]);
+			found = child != null && child.gameObject.activeInHierarchy ? child.gameObject : null;
+		}
+		return found;
+	}
+
 	/// <summary>Runs one console line; false for quit.</summary>
 	public static bool Run(string line, out float wait)
 	{
@@ -67,7 +82,7 @@ public static class Program
 			wait = float.Parse(words[1], CultureInfo.InvariantCulture);
 			return true;
 		}
-		GameObject target = GameObject.Find(words.Length > 1 && words[0] == "show" ? words[1] : words[0]);
+		GameObject target = Find(words.Length > 1 && words[0] == "show" ? words[1] : words[0]);
 		if (target == null)
 		{
 			Console.WriteLine("> no active object named " + (words[0] == "show" ? words[1] : words[0]));
