@@ -18,10 +18,16 @@ public static class Program
 	{
 		if (args.Length < 2)
 		{
-			Console.WriteLine("usage: Example <playerId> <racerName>");
+			Console.WriteLine("usage: Example <playerId> <racerName> [<friendId>:<friendName> ...]");
 			return 2;
 		}
 		Scenes.Start(int.Parse(args[0]), args[1]);
+		// Friends saved by an earlier session (the game keeps them in PlayerPrefs).
+		for (int i = 2; i < args.Length; i++)
+		{
+			string[] friend = args[i].Split(new[] { ':' }, 2);
+			GameState.AddFriend(friend[0], friend[1], true);
+		}
 
 		BlockingCollection<string> lines = new BlockingCollection<string>();
 		new Thread(() =>

@@ -132,6 +132,7 @@ public static class Scenes
 		{
 			PurchaseButton purchase = With<PurchaseButton>("PurchaseButton" + ++n, buyCoins);
 			purchase.itemID = item;
+			purchase.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(purchase.Purchase));
 			Label("Label", purchase.gameObject, item.Substring(item.LastIndexOf('.') + 1));
 		}
 		Button("RestoreButton", buyCoins, "Restore Purchases", billing.RestorePurchases);
@@ -167,8 +168,9 @@ public static class Scenes
 
 	static void MainButtons(GameObject main, UIController controller, GameObject race, GameObject dyno, GameObject dataLogger, GameObject leaderboards, GameObject multiplayer, GameObject buyCoins, GameObject upgrades, UpgradeListHandler upgradeList)
 	{
-		GameObject bar = Obj("BottomBar", main);
-		var targets = new[] { ("Race", race), ("Dyno", dyno), ("DataLog", dataLogger), ("Leaderboards", leaderboards), ("Multiplayer", multiplayer), ("BuyCoins", buyCoins), ("Upgrades", upgrades) };
+		// The tab bar stays in view while the screens switch (and during a race).
+		GameObject bar = Obj("BottomBar", main.transform.parent.gameObject);
+		var targets = new[] { ("Race", race), ("Dyno", dyno), ("DataLog", dataLogger), ("Leaderboards", leaderboards), ("Multiplayer", multiplayer), ("BuyCoins", buyCoins), ("Upgrades", upgrades), ("Garage", main) };
 		MainScreenButton[] buttons = targets.Select(t =>
 		{
 			MainScreenButton b = With<MainScreenButton>(t.Item1 + "Button", bar);
@@ -184,6 +186,7 @@ public static class Scenes
 		buttons[6].modificationListFilter = ModificationType.ENGINE;
 		buttons[6].upgradeListHandler = upgradeList;
 		buttons[6].showBackground = false;
+		buttons[7].showGarage = true;
 	}
 
 	static GameObject BuildRaceScreen(GameObject ui)
@@ -372,6 +375,7 @@ public static class Scenes
 		friends.closeButton = Button("CloseFriends", friends.screen.gameObject, "Close", friends.CloseScreen).gameObject;
 		friends.refreshButton = Button("RefreshButton", friends.screen.gameObject, "Refresh", friends.Refresh).gameObject;
 		friends.backButton = Button("BackToFriends", friends.screen.gameObject, "Back", friends.ShowFriends).gameObject;
+		friends.backButton.SetActive(false);
 		friends.onOffBackground = Button("ChatOnOff", friends.screen.gameObject, "ON", friends.ToggleChat);
 		friends.onOffButton = friends.onOffBackground.gameObject;
 		friends.onOffLabel = friends.onOffBackground.GetComponentInChildren<UILabel>();

@@ -23,7 +23,7 @@ public class UIGrid : MonoBehaviour
             {
                 continue;
             }
-            child.localPosition = new Vector3(0f, -cellHeight * row, 0f);
+            child.localPosition = new Vector3(0f, 0f - cellHeight * row, 0f);
             row++;
         }
     }

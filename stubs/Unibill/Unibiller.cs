@@ -1,6 +1,7 @@
 // Stand-in for Unibill (in-app billing): Unibiller, the billing front. No store is behind it:
 // initialisation succeeds, every purchase fails (nothing is paid) and restoring finds nothing.
-// Callbacks are raised at once, inside the call that causes them.
+// Callbacks are raised at once, inside the call that causes them, and only to handlers whose object
+// still exists: a handler of a destroyed object (a scene since replaced) is not called.
 using System;
 
 public static class Unibiller
@@ -23,10 +24,7 @@ public static class Unibiller
 
     public static void Initialise()
     {
-        if (onBillerReady != null)
-        {
-            onBillerReady(UnibillState.SUCCESS);
-        }
+        Raise(onBillerReady, UnibillState.SUCCESS);
     }
 
     public static void initiatePurchase(string purchasableId, string developerPayload)
@@ -35,15 +33,25 @@ public static class Unibiller
         if (completeNextPurchase)
         {
             completeNextPurchase = false;
-            if (onPurchaseCompleteEvent != null)
-            {
-                onPurchaseCompleteEvent(new PurchaseEvent(item));
-            }
+            Raise(onPurchaseCompleteEvent, new PurchaseEvent(item));
             return;
         }
-        if (onPurchaseFailed != null)
+        Raise(onPurchaseFailed, item);
+    }
+
+    private static void Raise<T>(Action<T> handlers, T arg)
+    {
+        if (handlers == null)
         {
-            onPurchaseFailed(item);
+            return;
+        }
+        foreach (Action<T> handler in handlers.GetInvocationList())
+        {
+            UnityEngine.Object owner = handler.Target as UnityEngine.Object;
+            if (ReferenceEquals(owner, null) || owner)
+            {
+                handler(arg);
+            }
         }
     }
 

@@ -4,7 +4,8 @@
 // maxRPM, so a caller watching rpm > maxRPM sees it pass); otherwise, or with no throttle, it falls
 // back toward idleRPM at fallRate per second. With the clutch engaged, a Rigidbody on the same
 // object that is not frozen along Z is pushed forward (+Z of the transform) at
-// acceleration * throttle * (1 - spinLoss) m/s^2.
+// acceleration * throttle * (1 - spinLoss) m/s^2. The tyres hold the car against sliding sideways:
+// its sideways speed dies away at sideGrip per second, so a side push moves it only a little.
 using UnityEngine;
 
 public class Drivetrain : MonoBehaviour
@@ -17,6 +18,7 @@ public class Drivetrain : MonoBehaviour
     public float revRate = 1500f;
     public float fallRate = 3000f;
     public float acceleration = 10f;
+    public float sideGrip = 40f;
 
     private AxisCarController controller;
     private Rigidbody body;
@@ -44,6 +46,11 @@ public class Drivetrain : MonoBehaviour
         if (engaged && body != null && (body.constraints & RigidbodyConstraints.FreezePositionZ) == 0)
         {
             body.AddForce(transform.forward * (acceleration * throttle * (1f - spinLoss)), ForceMode.Acceleration);
+        }
+
+        if (body != null)
+        {
+            body.AddForce(transform.right * (-sideGrip * Vector3.Dot(body.velocity, transform.right)), ForceMode.Acceleration);
         }
     }
 }
