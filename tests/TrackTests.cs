@@ -87,20 +87,24 @@ public class TrackTests
 	public void LeaderboardScoresAreCachedByBoardIdForSixtySeconds()
 	{
 		GameServer server = GameServer.Start("http://127.0.0.1:5194/");
-		Start(5194);
-		Click("LeaderboardsButton");
-		Until(() => Find("BoardsGrid") != null);
-		OpenScores(1);
-		Until(() => Find("ScoresMain") != null);
-		server.Stop();
-		foreach ((int board, float wait, bool cached) in new[] { (1, 0f, true), (0, 0f, false), (1, 61f, false) })
+		try
 		{
-			Boards.ShowLeaderboards();
-			Engine.Advance(wait);
-			OpenScores(board);
-			Assert.Equal(cached, Find("ScoresMain") != null);
-			Assert.Equal(cached, Find("Waiting") == null);
+			Start(5194);
+			Click("LeaderboardsButton");
+			Until(() => Find("BoardsGrid") != null);
+			OpenScores(1);
+			Until(() => Find("ScoresMain") != null);
+			server.Stop();
+			foreach ((int board, float wait, bool cached) in new[] { (1, 0f, true), (0, 0f, false), (1, 61f, false) })
+			{
+				Boards.ShowLeaderboards();
+				Engine.Advance(wait);
+				OpenScores(board);
+				Assert.Equal(cached, Find("ScoresMain") != null);
+				Assert.Equal(cached, Find("Waiting") == null);
+			}
 		}
+		finally { server.Stop(); }
 	}
 
 	static string Log(Action run)
@@ -218,7 +222,7 @@ public class TrackTests
 
 	[Theory]
 	[InlineData(370f, -20f, 80f, 10f)]
-	[InlineData(-370f, -20f, 80f, -10f)]
+	[InlineData(730f, -720f, 720f, 370f)]
 	[InlineData(100f, -20f, 80f, 80f)]
 	[InlineData(-30f, -20f, 80f, -20f)]
 	[InlineData(-700f, -360f, 360f, -340f)]
@@ -239,7 +243,7 @@ public class TrackTests
 		Assert.False(GL.revertBackfacing);
 		Transform sign = Find("Sign").transform;
 		float yaw = sign.eulerAngles.y;
-		Engine.Advance(0.2f);
+		Engine.Advance(0.2f, 0.05f);
 		Assert.Equal((yaw + 20f) % 360f, sign.eulerAngles.y, 2);
 		Transform track = Find("Track").transform;
 		foreach ((int level, string shown) in new[] { (1, "FFFF"), (2, "TTFF"), (3, "TTTT") })

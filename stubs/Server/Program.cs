@@ -78,10 +78,15 @@ public class GameServer
 				reply = Error(e.Message);
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(reply);
-			context.Response.StatusCode = code;
-			context.Response.ContentType = "application/json";
-			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			context.Response.Close();
+			// Stop() may close the listener while a reply is being written.
+			try
+			{
+				context.Response.StatusCode = code;
+				context.Response.ContentType = "application/json";
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+			}
+			catch (Exception) { }
 		}
 	}
 
