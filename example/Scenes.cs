@@ -112,7 +112,6 @@ public static class Scenes
 		VehicleStyle garageCar = With<VehicleStyle>("GarageCar", controller.turnTable);
 		Style(garageCar, garageCar.gameObject);
 		Camera garageCamera = With<Camera>("GarageCamera", garage);
-		garageCamera.tag = "MainCamera";
 		garageCamera.transform.position = new Vector3(0f, 1f, 5f);
 		garageCamera.gameObject.AddComponent<MouseRotate>().target = controller.turnTable.transform;
 		With<Camera>("MirrorCamera", garage).gameObject.AddComponent<InvertCamera>();

@@ -30,9 +30,7 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		public static int touchCount => touchState.Length;
-		public static Touch[] touches => (Touch[])touchState.Clone();
 		public static Touch GetTouch(int index) { return touchState[index]; }
 
 		/// <summary>Host: an axis value (for example "Throttle").</summary>
@@ -132,16 +130,6 @@ namespace UnityEngine
 		public float orthographicSize = 1f;
 		Matrix4x4? customProjection;
 
-		public static Camera main
-		{
-			get
-			{
-				foreach (GameObject go in Engine.SceneObjects())
-					if (go.tag == "MainCamera" && go.activeInHierarchy && go.GetComponent<Camera>() != null) return go.GetComponent<Camera>();
-				return null;
-			}
-		}
-
 		public float aspect => Screen.width / (float)Screen.height;
 
 		public Matrix4x4 projectionMatrix
@@ -176,8 +164,6 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public float intensity = 1f;
-		public float range = 10f;
-		public Color color = Color.white;
 	}
 
 	public class Texture : Object
@@ -221,8 +207,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Material sharedMaterial { get { return material; } set { material = value; } }
-
 		/// <summary>A copy: changes reach the renderer only when the array is assigned back.</summary>
 		public Material[] materials
 		{
@@ -252,11 +236,8 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public Vector3 angularVelocity;
 		public float mass = 1f;
-		public float drag;
 		public float angularDrag = 0.05f;
-		public bool isKinematic;
 		public RigidbodyConstraints constraints;
 		Vector3 acceleration;
 
@@ -274,19 +255,13 @@ namespace UnityEngine
 		/// <summary>The linear part of the force; the stand-in turns nothing.</summary>
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) { AddForce(force, mode); }
 
-		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.rotation * force, mode); }
-
 		internal void Step(float dt)
 		{
-			if (!isKinematic)
-			{
-				velocity += acceleration * dt;
-				velocity *= Mathf.Clamp01(1f - drag * dt);
-				if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) velocity.x = 0f;
-				if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0f;
-				if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0f;
-				transform.position += velocity * dt;
-			}
+			velocity += acceleration * dt;
+			if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) velocity.x = 0f;
+			if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) velocity.y = 0f;
+			if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) velocity.z = 0f;
+			transform.position += velocity * dt;
 			acceleration = Vector3.zero;
 		}
 	}
@@ -294,10 +269,7 @@ namespace UnityEngine
 	public struct Particle
 	{
 		public Vector3 position;
-		public Vector3 velocity;
 		public float energy;
-		public float startEnergy;
-		public float size;
 		public Color color;
 	}
 

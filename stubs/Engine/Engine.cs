@@ -4,7 +4,6 @@
 // FixedUpdate every 0.02 s of game time, Update, LateUpdate, camera callbacks, OnDisable, OnDestroy,
 // OnApplicationQuit) is sent from here, to private methods too, found by name.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -26,7 +25,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		internal static readonly List<Object> destroyQueue = new List<Object>();
 		internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
-		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static bool building, inFrame;
 		static string pendingLevel;
 		internal static string loadedLevel = string.Empty;
@@ -36,7 +34,7 @@ namespace UnityEngine
 		{
 			// The old objects are gone, as after a scene change: they test false and equal null.
 			foreach (GameObject go in scene) foreach (Object o in go.components.Prepend<Object>(go)) o.destroyed = true;
-			scene.Clear(); scenes.Clear(); resources.Clear(); destroyQueue.Clear(); invokes.Clear(); coroutines.Clear();
+			scene.Clear(); scenes.Clear(); resources.Clear(); destroyQueue.Clear(); invokes.Clear();
 			building = inFrame = false; pendingLevel = null; loadedLevel = string.Empty;
 			Time.Reset();
 			PlayerPrefs.DeleteAll();
@@ -69,7 +67,7 @@ namespace UnityEngine
 			if (inFrame) { pendingLevel = name; return; }
 			if (!scenes.TryGetValue(name, out Action build)) { Debug.LogError("Level '" + name + "' is not registered"); return; }
 			foreach (GameObject go in SceneObjects()) if (go.transform.parent == null) DestroyNow(go);
-			invokes.Clear(); coroutines.Clear();
+			invokes.Clear();
 			loadedLevel = name;
 			building = true;
 			try { build(); }
@@ -92,7 +90,7 @@ namespace UnityEngine
 			for (double end = Time.timeAsDouble + seconds - 1e-6; Time.timeAsDouble < end;) Frame(dt);
 		}
 
-		/// <summary>One frame: due fixed steps (scripts, then physics), Update, invokes, coroutines,
+		/// <summary>One frame: due fixed steps (scripts, then physics), Update, invokes,
 		/// LateUpdate, camera callbacks, then the deferred destroys and a pending level load.</summary>
 		public static void Frame(float dt)
 		{
@@ -113,8 +111,6 @@ namespace UnityEngine
 				invokes.Remove(invoke);
 				if (invoke.target) Call(invoke.target, invoke.method, null);
 			}
-			foreach (Coroutine c in coroutines.ToArray())
-				if (c.waitUntil <= Time.timeAsDouble + 1e-7) Resume(c);
 			Broadcast("LateUpdate");
 			foreach (Camera cam in Live<Camera>())
 			{
@@ -204,24 +200,9 @@ namespace UnityEngine
 				if (mb.enabledCalled) { mb.enabledCalled = false; Call(mb, "OnDisable", null); }
 				if (mb.awoken) Call(mb, "OnDestroy", null);
 				invokes.RemoveAll(i => i.target == mb);
-				coroutines.RemoveAll(c => c.owner == mb);
 			}
 			component.destroyed = true;
 			if (!(component is Transform)) component.gameObject.components.Remove(component);
-		}
-
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
-		{
-			Coroutine c = new Coroutine { owner = owner, routine = routine };
-			coroutines.Add(c);
-			Resume(c);
-			return c;
-		}
-
-		static void Resume(Coroutine c)
-		{
-			if (!c.owner || !c.routine.MoveNext()) { coroutines.Remove(c); return; }
-			c.waitUntil = c.routine.Current is WaitForSeconds wait ? Time.timeAsDouble + wait.seconds : Time.timeAsDouble + 1e-9;
 		}
 
 		/// <summary>Calls a method of the component by name (public or not, declared on any base type;
@@ -236,8 +217,7 @@ namespace UnityEngine
 			for (int i = 0; i < ps.Length; i++) args[i] = i == 0 && arg != null ? Convert(arg, ps[0].ParameterType) : ps[i].DefaultValue;
 			try
 			{
-				object result = method.Invoke(target, args);
-				if (result is IEnumerator routine) StartCoroutine((MonoBehaviour)target, routine);
+				method.Invoke(target, args);
 			}
 			catch (TargetInvocationException e)
 			{
@@ -279,13 +259,10 @@ namespace UnityEngine
 		public static double timeAsDouble => now;
 		public static float deltaTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime => (float)fixedTimeValue;
 		internal static double fixedTimeAsDouble => fixedTimeValue;
 		public static float realtimeSinceStartup => (float)realtime;
-		public static float timeScale { get; set; } = 1f;
-		public static int frameCount { get; private set; }
 
-		internal static void Reset() { now = fixedTimeValue = realtime = 0; deltaTime = 0f; frameCount = 0; }
+		internal static void Reset() { now = fixedTimeValue = realtime = 0; deltaTime = 0f; }
 
 		internal static void BeginFixed()
 		{
@@ -299,7 +276,6 @@ namespace UnityEngine
 			now = frameTime;
 			realtime += dt;
 			deltaTime = dt;
-			frameCount++;
 		}
 	}
 
@@ -308,7 +284,6 @@ namespace UnityEngine
 		static readonly object gate = new object();
 
 		public static void Log(object message) { lock (gate) Console.WriteLine(message); }
-		public static void LogWarning(object message) { Log(message); }
 		public static void LogError(object message) { Log("ERROR: " + message); }
 		public static void LogException(Exception exception) { Log("EXCEPTION: " + exception); }
 	}
@@ -316,15 +291,12 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static Object Load(string path) { return Engine.Resource(path); }
-		public static T Load<T>(string path) where T : Object { return Engine.Resource(path) as T; }
 	}
 
 	public static class Application
 	{
-		public static bool isPlaying => true;
 		public static string loadedLevelName => Engine.loadedLevel;
 		public static void LoadLevel(string name) { Engine.LoadLevel(name); }
-		public static void Quit() { Engine.Quit(); }
 	}
 
 	public static class SleepTimeout
@@ -343,7 +315,6 @@ namespace UnityEngine
 	public static class AudioListener
 	{
 		public static bool pause;
-		public static float volume = 1f;
 	}
 
 	/// <summary>Kept in memory for the run.</summary>
@@ -351,14 +322,9 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
 
-		public static void SetInt(string key, int value) { prefs[key] = value; }
-		public static void SetFloat(string key, float value) { prefs[key] = value; }
 		public static void SetString(string key, string value) { prefs[key] = value; }
-		public static int GetInt(string key, int defaultValue = 0) { return prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { return prefs.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 		public static bool HasKey(string key) { return prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { prefs.Remove(key); }
 		public static void DeleteAll() { prefs.Clear(); }
 		public static void Save() { }
 	}

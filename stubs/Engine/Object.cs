@@ -45,16 +45,6 @@ namespace UnityEngine
 			Engine.destroyQueue.Add(obj);
 		}
 
-		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			foreach (GameObject go in Engine.SceneObjects())
-				foreach (Component c in go.components)
-					if (c is T t && go.activeInHierarchy) return t;
-			return null;
-		}
-
 		public static Object Instantiate(Object original)
 		{
 			if (original is GameObject go) return Clone(go);
@@ -95,7 +85,6 @@ namespace UnityEngine
 		{
 			GameObject copy = new GameObject(src.name, false);
 			copy.activeSelf = src.activeSelf;
-			copy.tag = src.tag;
 			map[src] = copy;
 			map[src.transform] = copy.transform;
 			Transform t = copy.transform;
@@ -165,7 +154,6 @@ namespace UnityEngine
 		internal bool isAsset;
 
 		public Transform transform { get; private set; }
-		public string tag = "Untagged";
 		public GameObject gameObject { get { return this; } }
 
 		public GameObject() : this("New Game Object") { }
@@ -205,12 +193,6 @@ namespace UnityEngine
 		{
 			foreach (Component c in components) if (c is T t) return t;
 			return default(T);
-		}
-
-		public Component GetComponent(Type type)
-		{
-			foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
-			return null;
 		}
 
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
@@ -265,12 +247,6 @@ namespace UnityEngine
 				if (c is MonoBehaviour && Engine.Call(c, methodName, value)) received = true;
 			if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-
-		public void BroadcastMessage(string methodName, object value = null)
-		{
-			SendMessage(methodName, value);
-			foreach (Transform child in transform.children.ToArray()) child.gameObject.BroadcastMessage(methodName, value);
-		}
 	}
 
 	public class Component : Object
@@ -281,11 +257,8 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
@@ -305,8 +278,6 @@ namespace UnityEngine
 				Engine.ActivateComponent(this);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return enabledField && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -316,35 +287,9 @@ namespace UnityEngine
 			Engine.invokes.Add(new Engine.PendingInvoke { target = this, method = methodName, due = Time.timeAsDouble + time });
 		}
 
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.target == (object)this); }
-
-		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.target == (object)this && i.method == methodName); }
-
-		public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => i.target == (object)this && i.method == methodName); }
-
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-
-		public void StopAllCoroutines() { Engine.coroutines.RemoveAll(c => c.owner == this); }
-
 		public static void print(object message) { Debug.Log(message); }
-	}
-
-	public sealed class Coroutine
-	{
-		internal MonoBehaviour owner;
-		internal IEnumerator routine;
-		internal double waitUntil;
-	}
-
-	public sealed class WaitForSeconds
-	{
-		internal readonly float seconds;
-		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute { }
 }
