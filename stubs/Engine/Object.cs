@@ -123,7 +123,7 @@ namespace UnityEngine
 			if (value is Object o) return map.TryGetValue(o, out Object m) ? m : o;
 			if (value is Delegate d && d.Target is Object owner && map.TryGetValue(owner, out Object rebound))
 				return Delegate.CreateDelegate(d.GetType(), rebound, d.Method);
-			if (value != null && value.GetType().IsClass && value.GetType().IsSerializable && !(value is string) && !(value is Array) && value.GetType().Assembly != typeof(object).Assembly)
+			if (value != null && value.GetType().IsClass && Attribute.IsDefined(value.GetType(), typeof(SerializableAttribute)) && !(value is string) && !(value is Array) && value.GetType().Assembly != typeof(object).Assembly)
 			{
 				object copy = RuntimeHelpers.GetUninitializedObject(value.GetType());
 				foreach (FieldInfo f in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
