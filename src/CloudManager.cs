@@ -26,15 +26,17 @@ public class CloudManager : MonoBehaviour
 	/// </summary>
 	public void GetLeaderboardScores(string sortOrder, int id, CloudRequest.Complete complete)
 	{
-		CloudRequest request = new CloudRequest("GetLeaderboardScores", complete);
-		request.RequestData.Add(new KeyValuePair<string, string>("Ordering", sortOrder));
-		request.RequestData.Add(new KeyValuePair<string, string>("LeaderboardId", id.ToString()));
-		Send(request);
+		SendBoardCommand("GetLeaderboardScores", sortOrder, id, complete);
 	}
 
 	public void GetLeaderboardLeader(string ordering, int id, CloudRequest.Complete complete)
 	{
-		CloudRequest request = new CloudRequest("GetLeaderboardLeader", complete);
+		SendBoardCommand("GetLeaderboardLeader", ordering, id, complete);
+	}
+
+	private void SendBoardCommand(string command, string ordering, int id, CloudRequest.Complete complete)
+	{
+		CloudRequest request = new CloudRequest(command, complete);
 		request.RequestData.Add(new KeyValuePair<string, string>("Ordering", ordering));
 		request.RequestData.Add(new KeyValuePair<string, string>("LeaderboardId", id.ToString()));
 		Send(request);
