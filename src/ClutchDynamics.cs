@@ -322,6 +322,12 @@ public class ClutchDynamics : MonoBehaviour
 
 	public void StartDynamics()
 	{
+		clutchLockupSettings = GameState.CurrentVehicle.GetClutchLockup();
+		clutchLockupTiming = GameState.CurrentVehicle.GetClutchTiming();
+		currentLockup = clutchLockupSettings [0];
+		// A new list, so the last run's GameState.LastDataLog stays whole until Stop.
+		dataPoints = new List<string>();
+		gripLog = string.Empty;
 		enableDynamics = true;
 		// Elapsed clutch time is measured from here, so lockup starts at the first table entry on
 		// every launch.

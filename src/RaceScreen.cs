@@ -11,6 +11,15 @@ public class RaceScreen : MonoBehaviour {
     }
 
     /// <summary>
+    /// Each time the screen opens it shows the groups again, rebuilt so the locks follow progress.
+    /// </summary>
+    void OnEnable() {
+        groupList.SetActive(true);
+        raceList.SetActive(false);
+        RaceGroupListHandler.Instance.Populate();
+    }
+
+    /// <summary>
     /// Swaps the race group list for the career race list.
     /// </summary>
     public void ShowCareerRaces() {

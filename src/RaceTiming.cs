@@ -18,6 +18,7 @@ public class RaceTiming : MonoBehaviour
 	public ChuteDeployer chute;
 
 	private bool racing = false;
+	private bool career;
 	private float startTime;
 
 	void Awake()
@@ -35,11 +36,12 @@ public class RaceTiming : MonoBehaviour
 
 	/// <summary>
 	/// Places the car at the start line in the lane, starts the clutch model and holds full
-	/// throttle with the clutch engaged.
+	/// throttle with the clutch engaged. Only a career run is settled against GameState.currentRace.
 	/// </summary>
-	public void StartRace(int lane)
+	public void StartRace(int lane, bool career)
 	{
 		playerLaneIndex = lane;
+		this.career = career;
 		playerCar.transform.position = new Vector3(lanePositionsX[lane], playerCar.transform.position.y, startLineZ);
 		playerCar.velocity = Vector3.zero;
 
@@ -63,7 +65,31 @@ public class RaceTiming : MonoBehaviour
 			clutchDynamics.Stop();
 			chute.Deploy();
 			GameState.NotBusy();
-			Debug.Log("ET: " + (Time.time - startTime).ToString("0.000"));
+			float et = Time.time - startTime;
+			Debug.Log("ET: " + et.ToString("0.000"));
+			if(career)
+			{
+				Settle(et);
+			}
 		}
+	}
+
+	/// <summary>
+	/// The lower ET wins; a win pays the payout and, on the player's next race, raises progress.
+	/// </summary>
+	void Settle(float et)
+	{
+		Race race = GameState.currentRace;
+		float opponentET = race.isBracket ? race.opponentDialIn : TuneTable.CalculateDialIn(race.opponentPowerMin);
+		bool won = et < opponentET;
+		if(won)
+		{
+			GameState.AddCash(race.payout);
+			if(race.id == GameState.CareerProgress)
+			{
+				GameState.CareerProgress++;
+			}
+		}
+		UIController.Instance.PopMessage((won ? "You won" : "You lost") + " against " + race.opponentName + "! Your ET: " + et.ToString("0.000") + ", " + race.opponentName + ": " + opponentET.ToString("0.000"), true);
 	}
 }

@@ -185,7 +185,8 @@ public class UIController : ScreenController
 	}
 
 	/// <summary>
-	/// Hides the garage and starts the run; the player counts as busy until RaceTiming ends it.
+	/// Hides the garage and the message and wait boxes, and starts the run; the player counts as
+	/// busy until RaceTiming ends it.
 	/// </summary>
 	public void StartRace(int lane, bool career)
 	{
@@ -202,13 +203,14 @@ public class UIController : ScreenController
 		{
 			messageBox.SetActive(false);
 		}
+		waitBox.SetActive(false);
 		inGarage = false;
 		if(turnTable != null)
 		{
 			turnTable.SetActive(false);
 		}
 		GameState.Busy();
-		RaceTiming.Instance.StartRace(lane);
+		RaceTiming.Instance.StartRace(lane, career);
 	}
 
 	public void PurchaseStart()

@@ -71,6 +71,16 @@ public class CareerTests
 		GameState.NotBusy();
 	}
 
+	static List<string> RunRace(int group, int line)
+	{
+		Run("RaceButton OnClick");
+		Run("GroupGrid/" + group + "/GoRacingButton OnClick");
+		GameState.LastDataLog = null;
+		Run("RaceGrid/" + line + "/StartButton OnClick");
+		while (GameState.LastDataLog == null && Time.time < 60f) Engine.Frame(0.02f);
+		return GameState.LastDataLog;
+	}
+
 	[Fact]
 	public void RaceRunSpinsSlidesAndStopsAtQuarterMile()
 	{
@@ -97,13 +107,51 @@ public class CareerTests
 		Assert.InRange(drift, 0.2f, 2.5f);
 
 		List<string> log = GameState.LastDataLog;
-		Assert.All(log.Select((row, i) => (row.Split(','), i)), r => Assert.Equal(((r.i + 1) * 0.02f).ToString("0.00"), r.Item1[0]));
-		Assert.All(log, row => Assert.Equal(4, row.Split(',').Length));
-		Assert.Equal("1.000", log[5].Split(',')[1]);
 		int rows = log.Count;
 		Engine.Advance(3f);
 		Assert.Equal(rows, GameState.LastDataLog.Count);
 		Assert.All(new[] { "Canopy1", "Canopy2" }, n => Assert.InRange(GameObject.Find(n).transform.localScale.x, 10f, 16f));
+
+		// Run 2 logs only its own rows, from the clutch table edited between the runs.
+		Assert.Equal("0.181", log[0].Split(',')[3]);
+		Run("GarageButton OnClick");
+		Run("DataLogButton OnClick");
+		Run("ToggleButton OnClick");
+		Run("TimersPanel/1/ModifyButton OnClick");
+		Run("LockupSlider/Increase OnClick");
+		Run("TimingSlider/Decrease OnClick");
+		Run("DoneButton OnClick");
+		List<string> log2 = RunRace(0, 0);
+		Assert.NotSame(log, log2);
+		Assert.Equal(rows, log.Count);
+		Assert.All(new[] { log, log2 }, l => Assert.All(l.Select((row, i) => (row.Split(','), i)), r => Assert.Equal(((r.i + 1) * 0.02f).ToString("0.00"), r.Item1[0])));
+		Assert.All(log2, row => Assert.Equal(4, row.Split(',').Length));
+		Assert.Equal("1.000", log2[5].Split(',')[1]);
+		Assert.Equal("0.182", log2[0].Split(',')[3]);
+		Vehicle.Vehicles[0].SetClutchData(new[] { 0.18f, 0.22f, 0.35f, 1f, 1f, 1f }, new[] { 0f, 0.6f, 1f, 2.7f, 3.5f, 4f });
+	}
+
+	[Theory]
+	[InlineData(9, 0, 8, 9, true, 10, 2)]
+	[InlineData(12, 0, 2, 3, true, 12, 2)]
+	[InlineData(18, 2, 0, 18, false, 18, 3)]
+	public void CareerRunPaysAWinAndAdvancesOnTheNextRace(int progress, int group, int line, int raceId, bool won, int progressAfter, int unlocked)
+	{
+		Open(progress);
+		int cash = GameState.Cash;
+		RunRace(group, line);
+		Race race = GameState.currentRace;
+		Assert.Equal(raceId, race.id);
+		Assert.Equal(cash + (won ? race.payout : 0), GameState.Cash);
+		Assert.Equal(progressAfter, GameState.CareerProgress);
+		Assert.StartsWith(won ? "You won against " + race.opponentName : "You lost", UIController.Instance.messageLabel.text);
+		Assert.True(UIController.Instance.messageCloseButton.activeSelf);
+		Assert.False(GameState.IsBusy());
+
+		Run("RaceButton OnClick");
+		Assert.Null(GameObject.Find("RaceList"));
+		RaceGroupDisplay[] panels = GameObject.Find("GroupGrid").GetComponentsInChildren<RaceGroupDisplay>();
+		Assert.Equal(Enumerable.Range(0, 7).Select(i => i >= unlocked), panels.Select(p => p.lockedScreen.activeSelf));
 	}
 
 	[Theory]
