@@ -359,6 +359,8 @@ public static class Scenes
 		FriendsListScreen friends = root.AddComponent<FriendsListScreen>();
 		friends.screen = Obj("FriendsPanel", root).transform;
 		friends.screen.localPosition = new Vector3(friends.closeX, 0f, 0f);
+		friends.targetPosition = friends.closeX;
+		friends.damping = 0.2f;
 		friends.title = Label("FriendsTitle", friends.screen.gameObject, "Friends List");
 		friends.friendSlider = Obj("FriendSlider", friends.screen.gameObject);
 		friends.friendsPanel = friends.friendSlider.AddComponent<UIDraggablePanel>();

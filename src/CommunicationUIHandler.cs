@@ -213,6 +213,7 @@ public class CommunicationUIHandler : MonoBehaviour
 
 	void Handler_Busy (CommunicationPacket packet)
 	{
+		UIController.Instance.waitBox.SetActive(false);
 		UIController.Instance.PopMessage(packet.SourcePlayerName + "[FFFFFF] is currently busy.", true);
 		GameState.NotBusy();
 	}

@@ -18,6 +18,9 @@ public class MultiplayerManager : MonoBehaviour
 	/// </summary>
 	public string raceToJoinPIN;
 
+	// The room this player hosts, watched until a second player joins.
+	private string hostedRoom;
+
 	void Awake()
 	{
 		Instance = this;
@@ -43,7 +46,8 @@ public class MultiplayerManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Joins the first open room whose password is raceToJoinPIN; false when there is none yet.
+	/// Joins the first open room whose password is raceToJoinPIN and starts the race in lane 1;
+	/// false when there is none yet.
 	/// </summary>
 	public bool JoinRaceByPIN()
 	{
@@ -54,6 +58,7 @@ public class MultiplayerManager : MonoBehaviour
 			if(race.password == raceToJoinPIN && PhotonNetwork.JoinRoom(race.roomName))
 			{
 				Debug.Log("Joined race " + race.roomName);
+				UIController.Instance.StartRace(1, false);
 				return true;
 			}
 		}
@@ -62,7 +67,8 @@ public class MultiplayerManager : MonoBehaviour
 
 	/// <summary>
 	/// Creates a two player room; password is the PIN of a private race, empty for an open one.
-	/// Returns null when the room could not be created.
+	/// Returns null when the room could not be created. The host starts in lane 0 once the room
+	/// holds two players.
 	/// </summary>
 	public MultiplayerRace HostRace(MultiplayerRaceType type, string password)
 	{
@@ -80,6 +86,28 @@ public class MultiplayerManager : MonoBehaviour
 			return null;
 		}
 		Debug.Log("Hosting race " + race.roomName);
+		if(hostedRoom == null)
+		{
+			Invoke("WatchRoom", 1);
+		}
+		hostedRoom = race.roomName;
 		return race;
+	}
+
+	/// <summary>
+	/// Checks the hosted room about once a second, as the join retries do.
+	/// </summary>
+	void WatchRoom()
+	{
+		foreach(RoomInfo room in PhotonNetwork.GetRoomList())
+		{
+			if(room.name == hostedRoom && room.playerCount >= 2)
+			{
+				hostedRoom = null;
+				UIController.Instance.StartRace(0, false);
+				return;
+			}
+		}
+		Invoke("WatchRoom", 1);
 	}
 }

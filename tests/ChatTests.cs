@@ -127,8 +127,11 @@ public class ChatTests : IDisposable
 	public void FriendsListShowsRemovesAndTogglesChat()
 	{
 		Begin(5183, true, "8");
+		Assert.Equal(Friends.closeX, Friends.screen.localPosition.x);
 		Do("FriendsButton OnClick");
-		Assert.Equal(Friends.openX, Friends.screen.localPosition.x);
+		Assert.InRange(Friends.screen.localPosition.x, Friends.openX + 10f, Friends.closeX - 10f);
+		Engine.Advance(0.5f);
+		Assert.InRange(Friends.screen.localPosition.x, Friends.openX, Friends.openX + 10f);
 		Assert.Equal("Bob", Line().nameLabel.text);
 		Assert.Equal(new Color(0.3f, 0.3f, 0.3f), Line().nameLabel.color);
 		Assert.False(Line().chatButton.activeSelf);
@@ -214,6 +217,16 @@ public class ChatTests : IDisposable
 		Assert.Equal(stored, GameState.GetChat("8").Count);
 	}
 
+	static void RaceRuns(int lane)
+	{
+		Assert.Equal(lane, RaceTiming.Instance.playerLaneIndex);
+		Assert.False(UI.waitBox.activeSelf);
+		Assert.True(GameState.IsBusy());
+		GameState.LastDataLog = null;
+		while (GameState.LastDataLog == null && Time.time < 100f) Engine.Frame(0.02f);
+		Assert.False(GameState.IsBusy());
+	}
+
 	[Fact]
 	public void PrivateRaceRequestedHostedAndJoined()
 	{
@@ -231,7 +244,19 @@ public class ChatTests : IDisposable
 		bob.Say("PRIVATE_RACE_ACCEPTED");
 		Engine.Advance(2.5f);
 		string pin = bob.Data("PRIVATE_RACE_READY")[0];
-		Assert.Contains(PhotonNetwork.GetRoomList(), r => r.customProperties["password"] == pin);
+		Assert.True(PhotonNetwork.JoinRoom(PhotonNetwork.GetRoomList().Single(r => r.customProperties["password"] == pin).name));
+		Engine.Advance(1.1f);
+		RaceRuns(0);
+
+		foreach (string answer in new[] { "BUSY", null })
+		{
+			Do("FriendsButton OnClick");
+			Do("FriendsGrid/0/RaceButton OnClick");
+			Do("HostButton OnClick");
+			if (answer != null) bob.Say(answer);
+			Engine.Advance(2.5f);
+			Assert.Equal(answer == null, UI.waitBox.activeSelf);
+		}
 		Do("WaitCancel OnClick");
 		Assert.Equal("PRIVATE_RACE_CANCELLED", bob.LastOp());
 		Assert.False(GameState.IsBusy());
@@ -245,6 +270,7 @@ public class ChatTests : IDisposable
 		bob.Say("PRIVATE_RACE_READY", "4321");
 		Engine.Advance(3.5f);
 		Assert.Equal(2, PhotonNetwork.GetRoomList().Single(r => r.name == "8-race").playerCount);
+		RaceRuns(1);
 	}
 
 	[Theory]
