@@ -24,9 +24,6 @@ public class HostScreen : MonoBehaviour
 	/// </summary>
 	public void Host()
 	{
-		if(forceHeadsUp)
-			raceType = MultiplayerRaceType.HEADS_UP;
-
 		if(!string.IsNullOrEmpty(recipientPlayerId))
 		{
 			string data = "$" + stake + "|" + GameState.CurrentVehicle.name + "|" + setup + "|" + tree + "|" + distance + "|" + bonus + "|" + raceType.ToString();

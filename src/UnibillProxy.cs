@@ -23,6 +23,13 @@ public class UnibillProxy : MonoBehaviour {
         Unibiller.Initialise();
     }
 
+    private void OnDestroy() {
+        Unibiller.onBillerReady -= this.HandleonBillerReady;
+        Unibiller.onPurchaseCompleteEvent -= this.HandleonPurchaseCompleteEvent;
+        Unibiller.onPurchaseFailed -= this.HandleonPurchaseFailed;
+        Unibiller.onPurchaseCancelled -= this.HandleonPurchaseCancelled;
+    }
+
     private void HandleonPurchaseCancelled(PurchasableItem obj) {
         UIController.Instance.PurchaseCancelled();
     }

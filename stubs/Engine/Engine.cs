@@ -32,7 +32,8 @@ namespace UnityEngine
 		/// <summary>Forgets every object, scene, resource, pref and clock (tests start from here).</summary>
 		public static void Reset()
 		{
-			// The old objects are gone, as after a scene change: they test false and equal null.
+			// The old objects are gone, as after a scene change: they get OnDestroy, test false and equal null.
+			foreach (GameObject go in SceneObjects()) if (go.transform.parent == null) DestroyNow(go);
 			foreach (GameObject go in scene) foreach (Object o in go.components.Prepend<Object>(go)) o.destroyed = true;
 			scene.Clear(); scenes.Clear(); resources.Clear(); destroyQueue.Clear(); invokes.Clear();
 			building = inFrame = false; pendingLevel = null; loadedLevel = string.Empty;

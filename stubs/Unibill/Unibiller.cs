@@ -1,7 +1,6 @@
 // Stand-in for Unibill (in-app billing): Unibiller, the billing front. No store is behind it:
 // initialisation succeeds, every purchase fails (nothing is paid) and restoring finds nothing.
-// Callbacks are raised at once, inside the call that causes them, and only to handlers whose object
-// still exists: a handler of a destroyed object (a scene since replaced) is not called.
+// Callbacks are raised at once, inside the call that causes them, to every subscriber.
 using System;
 
 public static class Unibiller
@@ -24,7 +23,7 @@ public static class Unibiller
 
     public static void Initialise()
     {
-        Raise(onBillerReady, UnibillState.SUCCESS);
+        onBillerReady?.Invoke(UnibillState.SUCCESS);
     }
 
     public static void initiatePurchase(string purchasableId, string developerPayload)
@@ -33,26 +32,10 @@ public static class Unibiller
         if (completeNextPurchase)
         {
             completeNextPurchase = false;
-            Raise(onPurchaseCompleteEvent, new PurchaseEvent(item));
+            onPurchaseCompleteEvent?.Invoke(new PurchaseEvent(item));
             return;
         }
-        Raise(onPurchaseFailed, item);
-    }
-
-    private static void Raise<T>(Action<T> handlers, T arg)
-    {
-        if (handlers == null)
-        {
-            return;
-        }
-        foreach (Action<T> handler in handlers.GetInvocationList())
-        {
-            UnityEngine.Object owner = handler.Target as UnityEngine.Object;
-            if (ReferenceEquals(owner, null) || owner)
-            {
-                handler(arg);
-            }
-        }
+        onPurchaseFailed?.Invoke(item);
     }
 
     // Nothing was ever bought, so there is nothing to restore and no callback.
