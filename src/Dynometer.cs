@@ -24,7 +24,7 @@ public class Dynometer : MonoBehaviour
 		float peakRPM = maxRPM * 0.8f;
 		float adderGain = basePower * adderMultiplier / 2f;
 
-		int count = maxRPM >= startRPM ? (maxRPM - startRPM) / rpmStep + 1 : 0;
+		int count = (maxRPM - startRPM) / rpmStep + 1;
 		Vector2[] readings = new Vector2[count];
 
 		for(int i = 0; i < count; i++)

@@ -48,11 +48,6 @@ public static class GameState
 			}
 			return currentVehicle;
 		}
-		set
-		{
-			currentVehicle = value;
-			CurrentVehicleResourceId = value.resourceName;
-		}
 	}
 
 	#region Friends
@@ -214,10 +209,7 @@ public static class GameState
 
 	public static void SpendDyno()
 	{
-		if(DynoBalance > 0)
-		{
-			DynoBalance--;
-		}
+		DynoBalance--;
 	}
 
 	public static void AddDynoRuns(int runs)

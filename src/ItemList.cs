@@ -46,12 +46,8 @@ public class ItemList : MonoBehaviour {
 
     /// <summary>
     /// Moves the grid up so panel i sits where the first panel does, then calls its IsActive.
-    /// Indexes outside the list are ignored.
     /// </summary>
     public void ShowItem(int i) {
-        if (i < 0 || i >= panels.Count) {
-            return;
-        }
         grid.transform.localPosition = new Vector3(gridStartPosition.x, gridStartPosition.y + i * grid.cellHeight, gridStartPosition.z);
         panels[i].GetComponent<IListItem>().IsActive();
     }

@@ -1,8 +1,4 @@
 public enum ModificationType {
     NONE,
-    ENGINE,
-    POWER_ADDER,
-    DRIVETRAIN,
-    TIRES,
-    BODY
+    ENGINE
 }

@@ -74,7 +74,7 @@ public class MultiplayerManager : MonoBehaviour
 	{
 		MultiplayerRace race = new MultiplayerRace();
 		race.multiplayerRaceType = type;
-		race.password = password ?? string.Empty;
+		race.password = password;
 		race.roomName = GameState.PlayerId + "-" + Utility.RandomString(6);
 
 		Dictionary<string, string> properties = new Dictionary<string, string>();

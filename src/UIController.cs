@@ -52,15 +52,12 @@ public class UIController : ScreenController
 
 	void Start()
 	{
-		if(turnTable != null)
-		{
-			turnTableDefault = turnTable.transform.localEulerAngles;
-		}
+		turnTableDefault = turnTable.transform.localEulerAngles;
 	}
 
 	void Update()
 	{
-		if(rotateToDefault && turnTable != null)
+		if(rotateToDefault)
 		{
 			Vector3 current = turnTable.transform.localEulerAngles;
 			turnTable.transform.localEulerAngles = new Vector3(current.x, current.y, Mathf.LerpAngle(current.z, turnTableDefault.z, Time.deltaTime * 5f));
@@ -104,18 +101,12 @@ public class UIController : ScreenController
 		{
 			rotateToDefault = true;
 		}
-		if(hideMessage && messageBox != null)
+		if(hideMessage)
 		{
 			messageBox.SetActive(false);
 		}
-		if(background != null)
-		{
-			background.SetActive(showBackground);
-		}
-		if(turnTable != null)
-		{
-			turnTable.SetActive(inGarage);
-		}
+		background.SetActive(showBackground);
+		turnTable.SetActive(inGarage);
 	}
 
 	/// <summary>
@@ -125,10 +116,7 @@ public class UIController : ScreenController
 	{
 		Debug.Log(message);
 		messageLabel.text = message;
-		if(messageCloseButton != null)
-		{
-			messageCloseButton.SetActive(showCloseButton);
-		}
+		messageCloseButton.SetActive(showCloseButton);
 		messageBox.SetActive(true);
 	}
 
@@ -195,20 +183,11 @@ public class UIController : ScreenController
 		{
 			screen.SetActive(false);
 		}
-		if(background != null)
-		{
-			background.SetActive(false);
-		}
-		if(messageBox != null)
-		{
-			messageBox.SetActive(false);
-		}
+		background.SetActive(false);
+		messageBox.SetActive(false);
 		waitBox.SetActive(false);
 		inGarage = false;
-		if(turnTable != null)
-		{
-			turnTable.SetActive(false);
-		}
+		turnTable.SetActive(false);
 		GameState.Busy();
 		RaceTiming.Instance.StartRace(lane, career);
 	}

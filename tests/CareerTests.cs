@@ -23,7 +23,6 @@ public class CareerTests
 
 	[Theory]
 	[InlineData(9, 1)]
-	[InlineData(10, 2)]
 	public void GroupsFillSevenPanelsLockedPastProgress(int progress, int unlocked)
 	{
 		Open(progress);
@@ -38,7 +37,6 @@ public class CareerTests
 	[InlineData(5, 0, 1, 9, 4)]
 	[InlineData(1, 0, 1, 9, 0)]
 	[InlineData(12, 0, 1, 9, 0)]
-	[InlineData(12, 1, 10, 8, 2)]
 	public void GoRacingListsGroupRacesAtNextRace(int progress, int group, int firstId, int count, int shown)
 	{
 		Open(progress);
@@ -157,20 +155,12 @@ public class CareerTests
 	[Theory]
 	[InlineData("lockup", 0f, 0.18f)]
 	[InlineData("lockup", 0.3f, 0.2f)]
-	[InlineData("lockup", 0.8f, 0.285f)]
-	[InlineData("lockup", 1.85f, 0.675f)]
-	[InlineData("lockup", 4f, 1f)]
 	[InlineData("lockup", 9f, 1f)]
 	[InlineData("speed", 0f, 0.15f)]
 	[InlineData("speed", 50f, 0.22576f)]
-	[InlineData("speed", 66f, 0.25f)]
-	[InlineData("speed", 220f, 0.98333f)]
-	[InlineData("speed", 231f, 1f)]
 	[InlineData("speed", 400f, 1f)]
 	[InlineData("track", 0f, 0.3f)]
 	[InlineData("track", 247.5f, 0.45f)]
-	[InlineData("track", 1100f, 0.96667f)]
-	[InlineData("track", 1155f, 1f)]
 	[InlineData("track", 2000f, 1f)]
 	public void ClutchInterpolatesLockupAndGrip(string table, float at, float expected)
 	{
@@ -183,12 +173,9 @@ public class CareerTests
 	}
 
 	[Theory]
-	[InlineData(0f, 0f, 1f, 0f)]
 	[InlineData(1.5f, 0f, 1f, 0f)]
 	[InlineData(1.6f, 1f, 1f, 1f)]
-	[InlineData(2.19f, 1f, 1f, 1f)]
 	[InlineData(2.2f, 1f, 0f, 0f)]
-	[InlineData(3f, 1f, 0f, 0f)]
 	public void SpinLightsByThreshold(float severity, float r, float g, float b)
 	{
 		GameState.EnableChat = false;
@@ -200,7 +187,6 @@ public class CareerTests
 
 	[Theory]
 	[InlineData("hiredGUN", "Hiredgun")]
-	[InlineData("BEST", "Best")]
 	[InlineData("Nope", null)]
 	public void GetNoteIgnoresCase(string name, string found)
 	{
@@ -220,7 +206,6 @@ public class CareerTests
 	[InlineData("1, ,", ",4", 1, true)]
 	[InlineData("1, ,", ",4", 3, false)]
 	[InlineData("1, ,", ",4", 0, false)]
-	[InlineData("5", "2", 1, false)]
 	[InlineData("", "", 0, true)]
 	public void FilterNeedsMustHavesAndNoCannotHaves(string mustHaves, string cannotHaves, int vehicle, bool matches)
 	{

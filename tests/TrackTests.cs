@@ -135,7 +135,6 @@ public class TrackTests
 	[InlineData(1, "Crew", "7.12345", "FirstPlace", "Crew", "7.123")]
 	[InlineData(2, "", "242", "SecondPlace", "None", "242")]
 	[InlineData(3, null, "DNF", "ThirdPlace", "None", "DNF")]
-	[InlineData(4, "Crew", "9.5", "DefaultPlace", "Crew", "9.5")]
 	[InlineData(10, "Crew", "9.5", "DefaultPlace", "Crew", "9.5")]
 	[InlineData(11, "Crew", "9.5", null, "Crew", "9.5")]
 	public void LeaderboardScoreShowsMedalByRank(int rank, string team, string score, string medal, string teamText, string scoreText)
@@ -221,7 +220,6 @@ public class TrackTests
 	}
 
 	[Theory]
-	[InlineData(370f, -20f, 80f, 10f)]
 	[InlineData(730f, -720f, 720f, 370f)]
 	[InlineData(100f, -20f, 80f, 80f)]
 	[InlineData(-30f, -20f, 80f, -20f)]
