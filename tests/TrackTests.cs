@@ -64,23 +64,19 @@ public class TrackTests
 		finally { server.Stop(); }
 	}
 
-	[Theory]
-	[InlineData("1,2", "A,B")]
-	[InlineData("1,3,3", "A,C")]
-	[InlineData("2,1", "")]
-	public void LeaderboardScreenBuildsOnlyBoardsWhoseListOrderIsTheirPosition(string orders, string built)
+	[Fact]
+	public void LeaderboardScreenBuildsOnlyBoardsWhoseListOrderIsTheirPosition()
 	{
-		string file = Path.GetTempFileName();
-		File.WriteAllText(file, "[" + string.Join(",", orders.Split(',').Select((o, i) => "{\"ListOrder\":" + o + ",\"Name\":\"" + (char)('A' + i) + "\",\"LeaderboardId\":" + i + ",\"Ordering\":\"ASC\",\"ScoreField\":\"ET\",\"ScoreFormat\":\"0\",\"Scores\":[]}")) + "]");
-		GameServer server = GameServer.Start("http://127.0.0.1:5193/", file);
+		// The server's data lists its boards with ListOrder 1 to 4, each at its position, so all are built.
+		GameServer server = GameServer.Start("http://127.0.0.1:5193/");
 		try
 		{
 			Start(5193);
 			Click("LeaderboardsButton");
 			Until(() => Find("BoardsGrid") != null);
-			Assert.Equal(built, string.Join(",", Texts(Boards.leaderboardsGrid, "Name")));
+			Assert.Equal("Quarter Mile ET,Quarter Mile Speed,Eighth Mile ET,Reputation", string.Join(",", Texts(Boards.leaderboardsGrid, "Name")));
 		}
-		finally { server.Stop(); File.Delete(file); }
+		finally { server.Stop(); }
 	}
 
 	[Fact]

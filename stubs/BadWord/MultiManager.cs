@@ -1,7 +1,7 @@
 // Stand-in for Crosstales BadWord (chat filter): MultiManager.GetAll, every match of the chosen
-// checks in a text. Bad words come from the word lists shipped in the BadWord folder beside this
-// assembly (one *.txt per list, one word a line, '#' starts a comment line; the file name without
-// extension is the list's source name).
+// checks in a text. Bad words come from every word list shipped in the BadWord folder beside this
+// assembly (one *.txt per list, one word a line, '#' starts a comment line); the named sources are
+// not used to pick lists.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,7 +37,7 @@ namespace Crosstales.BadWord
 
             if ((mask & ManagerMask.BadWord) != 0)
             {
-                List<string> words = WordsFrom(sources);
+                List<string> words = WordsFrom();
                 if (words.Count > 0)
                 {
                     string alternatives = string.Join("|", words.OrderByDescending(w => w.Length).Select(Regex.Escape));
@@ -68,20 +68,10 @@ namespace Crosstales.BadWord
             }
         }
 
-        // The words of the named lists (case-insensitive names, unknown names ignored); no names
-        // means every list.
-        private static List<string> WordsFrom(string[] sources)
+        // The words of every list.
+        private static List<string> WordsFrom()
         {
-            Dictionary<string, List<string>> lists = LoadLists();
-            List<string> wanted = sources == null
-                ? new List<string>()
-                : sources.Where(s => !string.IsNullOrEmpty(s)).ToList();
-
-            IEnumerable<KeyValuePair<string, List<string>>> chosen = wanted.Count == 0
-                ? lists
-                : lists.Where(l => wanted.Any(s => string.Equals(s, l.Key, StringComparison.OrdinalIgnoreCase)));
-
-            return chosen.SelectMany(l => l.Value).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+            return LoadLists().SelectMany(l => l.Value).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
         }
 
         private static Dictionary<string, List<string>> LoadLists()
@@ -111,19 +101,12 @@ namespace Crosstales.BadWord
         private static string FindFolder()
         {
             string assemblyDir = Path.GetDirectoryName(typeof(MultiManager).Assembly.Location);
-            foreach (string baseDir in new[] { assemblyDir, AppContext.BaseDirectory })
+            if (string.IsNullOrEmpty(assemblyDir))
             {
-                if (string.IsNullOrEmpty(baseDir))
-                {
-                    continue;
-                }
-                string folder = Path.Combine(baseDir, "BadWord");
-                if (Directory.Exists(folder))
-                {
-                    return folder;
-                }
+                return null;
             }
-            return null;
+            string folder = Path.Combine(assemblyDir, "BadWord");
+            return Directory.Exists(folder) ? folder : null;
         }
     }
 }

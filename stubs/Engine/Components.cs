@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended }
 
 	public struct Touch
 	{
@@ -32,9 +32,6 @@ namespace UnityEngine
 		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
 		public static int touchCount => touchState.Length;
 		public static Touch GetTouch(int index) { return touchState[index]; }
-
-		/// <summary>Host: an axis value (for example "Throttle").</summary>
-		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
 		/// <summary>Host: the pointer position and whether the left button is held; the down and up edges
 		/// show in the next frame.</summary>
@@ -63,7 +60,6 @@ namespace UnityEngine
 		public Collider collider;
 		public Vector3 point;
 		public float distance;
-		public Transform transform => collider != null ? collider.transform : null;
 	}
 
 	public class Collider : Behaviour { }
@@ -225,10 +221,8 @@ namespace UnityEngine
 	[Flags]
 	public enum RigidbodyConstraints
 	{
-		None = 0,
 		FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-		FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+		FreezeRotationY = 32, FreezeRotationZ = 64
 	}
 
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
+	public enum Space { Self }
 
 	public sealed class Transform : Component, IEnumerable
 	{
@@ -85,15 +85,13 @@ namespace UnityEngine
 		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
 		{
 			Quaternion turn = Quaternion.AngleAxis(angle, axis);
-			if (relativeTo == Space.Self) localRotation = localRotation * turn;
-			else rotation = turn * rotation;
+			localRotation = localRotation * turn;
 		}
 
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
 		{
 			Quaternion turn = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = localRotation * turn;
-			else rotation = turn * rotation;
+			localRotation = localRotation * turn;
 		}
 
 		/// <summary>A direct child by name, or a path of names separated by '/'.</summary>

@@ -24,7 +24,7 @@ public static class PhotonNetwork
 		}).ToArray();
 	}
 
-	/// <summary>Creates a room and joins it as its first player; false when the name is taken.</summary>
+	/// <summary>Creates a room and joins it as its first player; false when the server cannot be reached.</summary>
 	public static bool CreateRoom(string roomName, int maxPlayers, Dictionary<string, string> customProperties)
 	{
 		return ServerLink.Post("rooms/create", new { Name = roomName, MaxPlayers = maxPlayers, Properties = customProperties }) != null;

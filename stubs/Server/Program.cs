@@ -25,9 +25,9 @@ public class GameServer
 	private readonly HttpListener listener = new HttpListener();
 	private readonly object gate = new object();
 
-	private GameServer(string prefix, string dataFile)
+	private GameServer(string prefix)
 	{
-		boards = JArray.Parse(File.ReadAllText(dataFile ?? Path.Combine(AppContext.BaseDirectory, "leaderboards.json")));
+		boards = JArray.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "leaderboards.json")));
 		listener.Prefixes.Add(prefix.EndsWith("/") ? prefix : prefix + "/");
 	}
 
@@ -37,9 +37,9 @@ public class GameServer
 	}
 
 	/// <summary>Starts a server listening on prefix (e.g. http://127.0.0.1:5080/).</summary>
-	public static GameServer Start(string prefix, string dataFile = null)
+	public static GameServer Start(string prefix)
 	{
-		GameServer server = new GameServer(prefix, dataFile);
+		GameServer server = new GameServer(prefix);
 		server.listener.Start();
 		new Thread(server.Loop) { IsBackground = true }.Start();
 		return server;
@@ -142,7 +142,6 @@ public class GameServer
 			case "rooms":
 				return new JArray(rooms).ToString(Formatting.None);
 			case "rooms/create":
-				if (rooms.Any(r => (string)r["Name"] == (string)q["Name"])) { code = 409; return Error("Room exists"); }
 				rooms.Add(new JObject { ["Name"] = q["Name"], ["MaxPlayers"] = q["MaxPlayers"] ?? 2, ["PlayerCount"] = 1, ["Properties"] = q["Properties"] ?? new JObject() });
 				return "{}";
 			case "rooms/join":

@@ -2,6 +2,5 @@
 public enum UnibillState
 {
     SUCCESS,
-    SUCCESS_WITH_ERRORS,
     CRITICAL_ERROR,
 }
