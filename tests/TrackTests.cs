@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using ELDEREL;
 using TORRERA;
@@ -67,16 +69,13 @@ public class TrackTests
 	[Fact]
 	public void LeaderboardScreenBuildsOnlyBoardsWhoseListOrderIsTheirPosition()
 	{
-		// The server's data lists its boards with ListOrder 1 to 4, each at its position, so all are built.
-		GameServer server = GameServer.Start("http://127.0.0.1:5193/");
-		try
-		{
-			Start(5193);
-			Click("LeaderboardsButton");
-			Until(() => Find("BoardsGrid") != null);
-			Assert.Equal("Quarter Mile ET,Quarter Mile Speed,Eighth Mile ET,Reputation", string.Join(",", Texts(Boards.leaderboardsGrid, "Name")));
-		}
-		finally { server.Stop(); }
+		Start();
+		Click("LeaderboardsButton");
+		CloudRequest reply = new CloudRequest("GetLeaderboards", null);
+		reply.Response = new[] { 1, 3, 3 }.Select((o, i) => new Dictionary<string, object> { { "ListOrder", o }, { "Name", ((char)('A' + i)).ToString() }, { "LeaderboardId", i }, { "Ordering", "ASC" }, { "ScoreField", "ET" }, { "ScoreFormat", "0" } }).ToArray();
+		typeof(LeaderboardScreen).GetMethod("LeaderboardsLoaded", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Boards, new object[] { reply });
+		Engine.Frame(0.02f);
+		Assert.Equal("A,C", string.Join(",", Texts(Boards.leaderboardsGrid, "Name")));
 	}
 
 	[Fact]
