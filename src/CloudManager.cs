@@ -67,17 +67,17 @@ public class CloudManager : MonoBehaviour
 		foreach(KeyValuePair<string, string> item in request.RequestData)
 			post.Data[item.Key] = item.Value;
 		string body = JsonConvert.SerializeObject(post);
-		Task.Run(() => Post(request, body));
+		_ = Post(request, body);
 	}
 
 	// Runs in the background: fills in the reply or the error, then queues the request for Update.
-	private void Post(CloudRequest request, string body)
+	private async Task Post(CloudRequest request, string body)
 	{
 		try
 		{
 			string url = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "http://127.0.0.1:5080/";
-			HttpResponseMessage reply = http.PostAsync(url.TrimEnd('/') + "/cloud", new StringContent(body, Encoding.UTF8, "application/json")).Result;
-			JToken json = JToken.Parse(reply.Content.ReadAsStringAsync().Result);
+			HttpResponseMessage reply = await http.PostAsync(url.TrimEnd('/') + "/cloud", new StringContent(body, Encoding.UTF8, "application/json"));
+			JToken json = JToken.Parse(await reply.Content.ReadAsStringAsync());
 			if(reply.IsSuccessStatusCode && json is JArray)
 			{
 				request.Response = json.ToObject<Dictionary<string, object>[]>();
@@ -91,7 +91,7 @@ public class CloudManager : MonoBehaviour
 		catch(Exception e)
 		{
 			request.HadError = true;
-			request.Error = e.InnerException != null ? e.InnerException.Message : e.Message;
+			request.Error = e.Message;
 		}
 		lock(finished)
 			finished.Add(request);
