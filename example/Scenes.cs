@@ -113,6 +113,7 @@ public static class Scenes
 		Style(garageCar, garageCar.gameObject);
 		Camera garageCamera = With<Camera>("GarageCamera", garage);
 		garageCamera.transform.position = new Vector3(0f, 1f, 5f);
+		garageCamera.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
 		garageCamera.gameObject.AddComponent<MouseRotate>().target = controller.turnTable.transform;
 		With<Camera>("MirrorCamera", garage).gameObject.AddComponent<InvertCamera>();
 

@@ -164,7 +164,8 @@ public class LeaderboardScreen : MonoBehaviour
 
     public void HandleScoresResult(CloudRequest request)
     {
-        if (!request.HadError)
+        this.waitingIcon.SetActive(false);
+        if (!request.HadError && request.Response != null)
         {
             this.ShowScoresList(request.Response);
             // The cache key is the value in the second request parameter, and it must match
@@ -178,10 +179,12 @@ public class LeaderboardScreen : MonoBehaviour
         else if (request.HadError)
         {
             Debug.Log("Couldn't get scores: " + request.Error);
+            this.ShowLeaderboards(false);
         }
         else
         {
             Debug.Log("Couldn't get scores - No data");
+            this.ShowLeaderboards(false);
         }
     }
 }

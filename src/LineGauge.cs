@@ -9,7 +9,7 @@ public class LineGauge : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		SetValue (needleStartPosition);
+		needle.localPosition = new Vector3 (needleStartPosition, needle.localPosition.y, needle.localPosition.z);
 	}
 
 	public float minValue;

@@ -39,7 +39,6 @@ public class MouseRotate : MonoBehaviour
 	void Start ()
 	{
 		Vector3 angles = transform.eulerAngles;
-		x = angles.y;
 		y = angles.x;
 		distance = Vector3.Distance (transform.position, target.position);
 		initialDistance = Vector3.Distance (transform.position, target.position);
@@ -137,8 +136,8 @@ public class MouseRotate : MonoBehaviour
 								if (Vector2.Distance (startPosition, downPoint) < 200) 
 								{
 									// x is a per-frame delta, not an accumulated angle; Move adds
-									// it to the turntable's Z rotation. Horizontal speed scales
-									// with distance.
+									// it to the turntable's Z rotation and clears it. Horizontal
+									// speed scales with distance.
 									x = -((downPoint.x - startPosition.x) * (0.02f) * xSpeed * distance * (0.02f));
 									y -= (downPoint.y - startPosition.y) * (0.02f) * ySpeed * (0.02f);
 									startPosition = downPoint;
@@ -177,6 +176,7 @@ public class MouseRotate : MonoBehaviour
 		{
 			Vector3 currentRotation = UIController.Instance.turnTable.transform.localRotation.eulerAngles;
 			UIController.Instance.turnTable.transform.localRotation = Quaternion.Euler(currentRotation + new Vector3(0,0,x));
+			x = 0.0f;
 
 			// Manual rotation stops the turntable from returning to its default angle.
 			UIController.Instance.rotateToDefault = false;

@@ -124,8 +124,8 @@ public class MultiplayerScreen : Photon.MonoBehaviour
 
 	public void SetupRaceRequest()
 	{
-		// Uses the static Instance, not this object, with a fixed recipient id of "2".
-		Instance.HostRace (MultiplayerRaceType.HEADS_UP,"2");
+		// Uses the static Instance, not this object, and the recipient the host screen was set up for.
+		Instance.HostRace (MultiplayerRaceType.HEADS_UP,hostScreen.recipientPlayerId);
 	}
 
 	public void LoadRaces()

@@ -46,7 +46,8 @@ public class VehicleStyle : MonoBehaviour {
 
     public void SetColor(Color color)
     {
-        alternativeMaterial = new Material(mainMaterial);
+        if (alternativeMaterial == null)
+            alternativeMaterial = new Material(mainMaterial);
 
         if (useAlternativeMaterial && bodyRenderer != null)
         {

@@ -79,7 +79,7 @@ public class TrackTests
 	}
 
 	[Fact]
-	public void LeaderboardScoresAreCachedByBoardIdForSixtySeconds()
+	public void LeaderboardScoresAreCachedByBoardIdForSixtySecondsAndAFailedFetchReturnsToTheBoards()
 	{
 		GameServer server = GameServer.Start("http://127.0.0.1:5194/");
 		try
@@ -98,6 +98,9 @@ public class TrackTests
 				Assert.Equal(cached, Find("ScoresMain") != null);
 				Assert.Equal(cached, Find("Waiting") == null);
 			}
+			Until(() => Find("Waiting") == null && Find("LeaderboardsMain") != null);
+			Boards.HandleScoresResult(new CloudRequest("GetLeaderboardScores", null));
+			Assert.NotNull(Find("LeaderboardsMain"));
 		}
 		finally { server.Stop(); }
 	}
@@ -193,6 +196,7 @@ public class TrackTests
 		Camera camera = Get<Camera>("GarageCamera");
 		MouseRotate rotate = camera.GetComponent<MouseRotate>();
 		Drag(640, 360, 20, -20, 5);
+		Pinch(80f, 1);
 		Assert.Equal(335.52f, table.localEulerAngles.z, 1);
 		Assert.Equal(4.8f, camera.transform.eulerAngles.x, 1);
 		EventSystem.current.pointerOverGameObject = true;
