@@ -124,8 +124,8 @@ public class MultiplayerScreen : Photon.MonoBehaviour
 
 	public void SetupRaceRequest()
 	{
-		// Uses the static Instance, not this object, and the recipient the host screen was set up for.
-		Instance.HostRace (MultiplayerRaceType.HEADS_UP,hostScreen.recipientPlayerId);
+		// Uses the static Instance, not this object, and the recipient its host screen was set up for.
+		Instance.HostRace (MultiplayerRaceType.HEADS_UP,Instance.hostScreen.recipientPlayerId);
 	}
 
 	public void LoadRaces()
