@@ -24,7 +24,7 @@ public class ItemList : MonoBehaviour {
         panels.Clear();
 
         foreach (object item in items) {
-            GameObject panel = Object.Instantiate<GameObject>(prefab);
+            GameObject panel = Object.Instantiate(prefab);
             panel.transform.parent = grid.transform;
             panel.transform.localScale = new Vector3(1f, 1f, 1f);
             panel.transform.localPosition = Vector3.zero;

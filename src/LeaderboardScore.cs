@@ -29,12 +29,12 @@ public class LeaderboardScore : MonoBehaviour
         this.secondPlace.SetActive(false);
         this.thirdPlace.SetActive(false);
         this.defaultPlace.SetActive(false);
-        float num = 0f;
+        float numericScore = 0f;
         // Numeric scores are rounded to three decimals for display; a score that fails to parse is
         // shown exactly as received.
-        if (float.TryParse(score, out num))
+        if (float.TryParse(score, out numericScore))
         {
-            score = Utility.Round(num, 3).ToString();
+            score = Utility.Round(numericScore, 3).ToString();
         }
         this.racerNameLabel.text = racerName;
         this.scoreLabel.text = score;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Linq;
 
 public class LeaderboardScreen : MonoBehaviour
 {
@@ -48,7 +47,7 @@ public class LeaderboardScreen : MonoBehaviour
         if ((Time.time - this.leaderboardsLoadedTime > 60f) || (this.leaderboardsLoadedTime == 0f))
         {
             this.waitingIcon.SetActive(true);
-            UIController.Instance.cloudManager.GetLeaderboards(new CloudRequest.Complete(this.LeaderboardsLoaded));
+            UIController.Instance.cloudManager.GetLeaderboards(this.LeaderboardsLoaded);
         }
         else
         {
@@ -67,7 +66,7 @@ public class LeaderboardScreen : MonoBehaviour
             this.leaderboardsLoadedTime = Time.time;
             if (response.HasData)
             {
-                Debug.Log("Got leaderboards: " + response.Response.Count<Dictionary<string, object>>());
+                Debug.Log("Got leaderboards: " + response.Response.Length);
                 this.leaderboards = response.Response;
                 this.ShowLeaderboards(true);
             }
@@ -88,25 +87,25 @@ public class LeaderboardScreen : MonoBehaviour
         this.title.text = "Leaderboards";
         if (refresh)
         {
-            foreach (Transform transform in this.leaderboardsGrid.transform)
+            foreach (Transform entry in this.leaderboardsGrid.transform)
             {
-                Destroy(transform.gameObject);
+                Destroy(entry.gameObject);
             }
             // An entry is built only when its ListOrder equals its position in the response,
             // counting from 1; any entry out of that sequence is skipped.
-            for (int i = 1; i <= this.leaderboards.Count<Dictionary<string, object>>(); i++)
+            for (int i = 1; i <= this.leaderboards.Length; i++)
             {
-                Dictionary<string, object> dictionary = this.leaderboards[i - 1];
+                Dictionary<string, object> leaderboard = this.leaderboards[i - 1];
                 // Throws if ListOrder is missing or not an integer.
-                if (int.Parse(dictionary["ListOrder"].ToString()) == i)
+                if (int.Parse(leaderboard["ListOrder"].ToString()) == i)
                 {
-                    GameObject child = Instantiate<GameObject>(this.leaderboardSummary);
+                    GameObject child = Instantiate(this.leaderboardSummary);
                     child.transform.parent = this.leaderboardsGrid.transform;
                     child.transform.localScale = new Vector3(1f, 1f, 1f);
                     child.transform.localPosition = Vector3.zero;
                     child.SetActive(true);
-                    LeaderboardSummary component = child.GetComponent<LeaderboardSummary>();
-                    component.Populate(dictionary["Name"].ToString(), int.Parse(dictionary["LeaderboardId"].ToString()), dictionary["Ordering"].ToString(), dictionary["ScoreField"].ToString(), dictionary["ScoreFormat"].ToString(), this);
+                    LeaderboardSummary summary = child.GetComponent<LeaderboardSummary>();
+                    summary.Populate(leaderboard["Name"].ToString(), int.Parse(leaderboard["LeaderboardId"].ToString()), leaderboard["Ordering"].ToString(), leaderboard["ScoreField"].ToString(), leaderboard["ScoreFormat"].ToString(), this);
                 }
             }
         }
@@ -127,7 +126,7 @@ public class LeaderboardScreen : MonoBehaviour
         if ((Time.time - this.leaderboardsLoadedTime > 60f) || ((this.leaderboardsLoadedTime == 0f) || !this.scoreCache.ContainsKey(leaderboardId.ToString())))
         {
             this.waitingIcon.SetActive(true);
-            UIController.Instance.cloudManager.GetLeaderboardScores(sortOrder, leaderboardId, new CloudRequest.Complete(this.HandleScoresResult));
+            UIController.Instance.cloudManager.GetLeaderboardScores(sortOrder, leaderboardId, this.HandleScoresResult);
         }
         else
         {
@@ -139,22 +138,22 @@ public class LeaderboardScreen : MonoBehaviour
 
     public void ShowScoresList(Dictionary<string, object>[] scores)
     {
-        foreach (Transform transform in this.scoresGrid.transform)
+        foreach (Transform entry in this.scoresGrid.transform)
         {
-            Destroy(transform.gameObject);
+            Destroy(entry.gameObject);
         }
-        for (int i = 1; i <= scores.Count<Dictionary<string, object>>(); i++)
+        for (int i = 1; i <= scores.Length; i++)
         {
-            Dictionary<string, object> dictionary = scores[i - 1];
-            GameObject child = Instantiate<GameObject>(this.leaderboardScore);
+            Dictionary<string, object> score = scores[i - 1];
+            GameObject child = Instantiate(this.leaderboardScore);
             child.transform.parent = this.scoresGrid.transform;
             child.transform.localScale = new Vector3(1f, 1f, 1f);
             child.transform.localPosition = Vector3.zero;
             child.SetActive(true);
-            LeaderboardScore component = child.GetComponent<LeaderboardScore>();
+            LeaderboardScore scoreLine = child.GetComponent<LeaderboardScore>();
             // Rank is the position in the response, so the response must already be in rank order;
             // the "0.000" format is stored but not used for display.
-            component.Populate(i, "0.000", dictionary["DisplayName"].ToString(), dictionary["TeamName"].ToString(), dictionary["Score"].ToString());
+            scoreLine.Populate(i, "0.000", score["DisplayName"].ToString(), score["TeamName"].ToString(), score["Score"].ToString());
         }
         this.scoresGrid.repositionNow = true;
         this.scoresMain.SetActive(true);

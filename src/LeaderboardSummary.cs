@@ -21,7 +21,7 @@ public class LeaderboardSummary : MonoBehaviour
         this.scoreFormat = scoreFormat;
         this.mainScreen = mainScreen;
         this.nameLabel.text = this.name;
-        UIController.Instance.cloudManager.GetLeaderboardLeader(ordering, id, new CloudRequest.Complete(this.PopulateLeader));
+        UIController.Instance.cloudManager.GetLeaderboardLeader(ordering, id, this.PopulateLeader);
     }
 
     public void PopulateLeader(CloudRequest request)
@@ -39,13 +39,13 @@ public class LeaderboardSummary : MonoBehaviour
                 text = text + " (" + request.Response[0]["TeamName"].ToString() + ") ";
             }
             // Rounded to three decimals when it parses as a number, otherwise shown as received.
-            string str2 = request.Response[0]["Score"].ToString();
-            float num = 0f;
-            if (float.TryParse(str2, out num))
+            string score = request.Response[0]["Score"].ToString();
+            float numericScore = 0f;
+            if (float.TryParse(score, out numericScore))
             {
-                str2 = Utility.Round(num, 3).ToString();
+                score = Utility.Round(numericScore, 3).ToString();
             }
-            text = text + " @ " + str2;
+            text = text + " @ " + score;
             this.leaderLabel.text = text;
         }
         else
