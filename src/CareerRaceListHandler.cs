@@ -25,12 +25,12 @@ public class CareerRaceListHandler : MonoBehaviour
     /// </summary>
     public void Populate(int groupID)
     {
-        Race[] rse = Race.GroupRaces(groupID);
-        list.Instantiate(panelPrefab, rse);
+        Race[] races = Race.GroupRaces(groupID);
+        list.Instantiate(panelPrefab, races);
 
         int i = 0;
         bool active = false;
-        foreach(Race r in rse)
+        foreach(Race r in races)
         {
             if(r.id < GameState.CareerProgress)
             {

@@ -193,9 +193,9 @@ public class ClutchDynamics : MonoBehaviour
 			} else {
 				// Example: 50 mph sits in 33-66, alpha is 17/33, so grip is 0.20 + 0.515 * 0.05,
 				// about 0.226.
-				float alpho = locationDist / speedIncrement;
+				float alpha = locationDist / speedIncrement;
 
-				currentGrip = leftTiming + (alpho * length);
+				currentGrip = leftTiming + (alpha * length);
 			}
 
 
@@ -237,9 +237,9 @@ public class ClutchDynamics : MonoBehaviour
 			if (leftDistance == distanceTraveled) {
 				currentGrip = trackGrip [lockupIndex];
 			} else {
-				float alpho = locationDist / speedIncrement;
+				float alpha = locationDist / speedIncrement;
 
-				currentGrip = leftTiming + (alpho * length);
+				currentGrip = leftTiming + (alpha * length);
 			}
 
 
@@ -283,9 +283,9 @@ public class ClutchDynamics : MonoBehaviour
 			} else {
 				// Example: at 0.8 s between 0.6 and 1.0 the lockup is 0.22 + 0.5 * 0.13 = 0.285.
 				// Two equal consecutive timings would divide by zero.
-				float alpho = locationElapsed / length;
+				float alpha = locationElapsed / length;
 
-				currentLockup = leftLockup + (alpho * lengthLockup);
+				currentLockup = leftLockup + (alpha * lengthLockup);
 			}
 
 		}

@@ -454,8 +454,8 @@ public class CommunicationHandler : MonoBehaviour, IChatClientListener
     /// </summary>
     private CommunicationPacket SendCommunication(string recipientPlayerId, string operation, string data = "")
     {
-		string messId = GameState.PlayerId + "-" + Utility.RandomString(6);
-		string message = messId + ":" + operation + ":" + GameState.PlayerId + ":" + GameState.RacerName;
+		string messageId = GameState.PlayerId + "-" + Utility.RandomString(6);
+		string message = messageId + ":" + operation + ":" + GameState.PlayerId + ":" + GameState.RacerName;
 		if(data != null)
 		{
 			if(data != string.Empty)

@@ -93,14 +93,14 @@ public class DataLoggerScreen : MonoBehaviour
 
     public void DoneModifyingTimer()
     {
-        float[] lock_up = GameState.CurrentVehicle.GetClutchLockup();
+        float[] lockup = GameState.CurrentVehicle.GetClutchLockup();
         float[] timing = GameState.CurrentVehicle.GetClutchTiming();
 
         // Only the edited timer changes; every other entry is written back as it was read.
-        lock_up[changingTimerNumber] = changeTimerLockup.Value;
+        lockup[changingTimerNumber] = changeTimerLockup.Value;
         timing[changingTimerNumber] = changeTimerTiming.Value;
 
-        GameState.CurrentVehicle.SetClutchData(lock_up, timing);
+        GameState.CurrentVehicle.SetClutchData(lockup, timing);
 
         timersPanel.SetActive(true);
         changeTimer.SetActive(false);

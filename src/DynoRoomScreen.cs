@@ -240,10 +240,10 @@ public class DynoRoomScreen : MonoBehaviour {
 
 		style.SetAccessories();
 		
-		Transform tmp = vehicle.transform.FindChild("RearWheelContact");
+		Transform rearWheelContact = vehicle.transform.FindChild("RearWheelContact");
 		// Moves the car so its rear wheel contact sits exactly on the roller contact point. The
 		// offset is taken after parenting and rotating, so that order must stay.
-		vehicle.transform.position =  vehicle.transform.position + (rollerContact.position - tmp.position);
+		vehicle.transform.position =  vehicle.transform.position + (rollerContact.position - rearWheelContact.position);
 		
 		// Hold the vehicle in place on the rollers
 		vehicle.transform.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionX | RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationY;
@@ -318,13 +318,13 @@ public class DynoRoomScreen : MonoBehaviour {
 		Debug.Log ("Power multiplier: " + powerMultiplier.ToString());
 
 
-		DynometerResults results = this.dynometer.Calculate (powerMultiplier, fuelTune, adderTypeIndex, adderMultiplier, new Vector2(-0.005f, 0.005f));
+		DynometerResults dynoResults = this.dynometer.Calculate (powerMultiplier, fuelTune, adderTypeIndex, adderMultiplier, new Vector2(-0.005f, 0.005f));
 
 		// Only the y of MaxHP and MaxTQ is shown, rounded to whole numbers.
-		this.maxHP.text = results.MaxHP.y.ToString("0");
-		this.maxTQ.text = results.MaxTQ.y.ToString("0");
-		this.avgHP.text = results.AverageHP.ToString("0");
-		this.avgTQ.text = results.AverageTQ.ToString("0");
+		this.maxHP.text = dynoResults.MaxHP.y.ToString("0");
+		this.maxTQ.text = dynoResults.MaxTQ.y.ToString("0");
+		this.avgHP.text = dynoResults.AverageHP.ToString("0");
+		this.avgTQ.text = dynoResults.AverageTQ.ToString("0");
 		
 	}
 }

@@ -43,11 +43,11 @@ public class RaceFilter {
     /// non-numeric entry makes int.Parse throw.
     /// </summary>
     private void SetArray(string data, ref int[] array) {
-        string[] spltData = data.Split(',');
+        string[] splitData = data.Split(',');
         // Reset first so a later call replaces the list rather than appending to it.
         array = new int[0];
 
-        foreach (string item in spltData) {
+        foreach (string item in splitData) {
             if (item != null && item.Trim().Length > 0) {
                 array = Utility.AddToIntArray(int.Parse(item), array);
             }

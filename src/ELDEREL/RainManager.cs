@@ -49,12 +49,12 @@ namespace ELDEREL
                 }
             }
 
-            Particle[] newPaticles = new Particle[c];
+            Particle[] newParticles = new Particle[c];
             for (int i = 0; i < c; i++)
             {
-                newPaticles[i] = particles[actives[i]];
+                newParticles[i] = particles[actives[i]];
             }
-            GetComponent<ParticleEmitter>().particles = newPaticles;
+            GetComponent<ParticleEmitter>().particles = newParticles;
         }
 
     }
