@@ -126,7 +126,6 @@ public class ClutchDynamics : MonoBehaviour
 
 				}
 
-				float amount = Mathf.Max(5f, 5 * (carRigidBody.transform.position.x - theCutOff));
 				if(enableWiggle)
 				{
 					carRigidBody.AddForceAtPosition(Vector3.left * (5 * (carRigidBody.transform.position.x - theCutOff)), carRigidBody.transform.position + (Vector3.up * 0.4f), ForceMode.Acceleration);
@@ -160,42 +159,40 @@ public class ClutchDynamics : MonoBehaviour
 
 	public float CurrentSpeedGrip(float speed)
 	{
-		int lockupIndex = -1;
+		int gripIndex = -1;
 		float currentGrip;
 		// Each grip entry covers 33 mph; with 8 entries the top value holds from 231 mph up.
 		float speedIncrement = 33f; //Equal speed ranges for each entry in the array
 		for (int i = 0; i < gripBySpeed.Length; i++) { //Figure out the range we're in based on the speed
 			if (i * speedIncrement > speed) {
-				lockupIndex = i - 1;
+				gripIndex = i - 1;
 				break;
 			}
 		}
 
 		// Speeds past the last breakpoint fall through with index -1 and use the final entry.
-		if (lockupIndex == -1 || lockupIndex == gripBySpeed.Length - 1) { //If there is no range, then we're at the end
-			lockupIndex = gripBySpeed.Length - 1;
-			currentGrip = gripBySpeed [lockupIndex];
+		if (gripIndex == -1 || gripIndex == gripBySpeed.Length - 1) { //If there is no range, then we're at the end
+			gripIndex = gripBySpeed.Length - 1;
+			currentGrip = gripBySpeed [gripIndex];
 		} else { //Otherwise we figure out the nearest values and the lerp between those two value amounts
-			int nextIndex = lockupIndex + 1;
-			float leftTiming = gripBySpeed [lockupIndex];
-			float rightTiming = gripBySpeed [nextIndex];
+			int nextIndex = gripIndex + 1;
+			float leftGrip = gripBySpeed [gripIndex];
+			float rightGrip = gripBySpeed [nextIndex];
 
-			float leftDistance = lockupIndex * speedIncrement;
-			float rightDistance = nextIndex * speedIncrement;
+			float leftSpeed = gripIndex * speedIncrement;
 
-			float length = rightTiming - leftTiming;
+			float length = rightGrip - leftGrip;
 
-			float lengthDist = rightDistance - leftDistance;
-			float locationDist = speed - leftDistance;
+			float locationSpeed = speed - leftSpeed;
 
-			if (leftDistance == speed) {
-				currentGrip = gripBySpeed [lockupIndex];
+			if (leftSpeed == speed) {
+				currentGrip = gripBySpeed [gripIndex];
 			} else {
 				// Example: 50 mph sits in 33-66, alpha is 17/33, so grip is 0.20 + 0.515 * 0.05,
 				// about 0.226.
-				float alpha = locationDist / speedIncrement;
+				float alpha = locationSpeed / speedIncrement;
 
-				currentGrip = leftTiming + (alpha * length);
+				currentGrip = leftGrip + (alpha * length);
 			}
 
 
@@ -206,40 +203,38 @@ public class ClutchDynamics : MonoBehaviour
 
 	public float CurrentTrackGripPercentage(float distanceTraveled)
 	{
-		int lockupIndex = -1;
+		int gripIndex = -1;
 		float currentGrip;
 		// The track length of 1320 is split evenly across the entries; 8 entries give 165 per
 		// step.
-		float speedIncrement = 1320f / trackGrip.Length; //Equal distance ranges for each entry in the array
+		float distanceIncrement = 1320f / trackGrip.Length; //Equal distance ranges for each entry in the array
 		for (int i = 0; i < trackGrip.Length; i++) { //Figure out the range we're in based on the distance
-			if (i * speedIncrement > distanceTraveled) {
-				lockupIndex = i - 1;
+			if (i * distanceIncrement > distanceTraveled) {
+				gripIndex = i - 1;
 				break;
 			}
 		}
 
-		if (lockupIndex == -1 || lockupIndex == trackGrip.Length - 1) { //If there is no range, then we're at the end
-			lockupIndex = trackGrip.Length - 1;
-			currentGrip = trackGrip [lockupIndex];
+		if (gripIndex == -1 || gripIndex == trackGrip.Length - 1) { //If there is no range, then we're at the end
+			gripIndex = trackGrip.Length - 1;
+			currentGrip = trackGrip [gripIndex];
 		} else { //Otherwise we figure out the nearest values and the lerp between those two value amounts
-			int nextIndex = lockupIndex + 1;
-			float leftTiming = trackGrip [lockupIndex];
-			float rightTiming = trackGrip [nextIndex];
+			int nextIndex = gripIndex + 1;
+			float leftGrip = trackGrip [gripIndex];
+			float rightGrip = trackGrip [nextIndex];
 
-			float leftDistance = lockupIndex * speedIncrement;
-			float rightDistance = nextIndex * speedIncrement;
+			float leftDistance = gripIndex * distanceIncrement;
 
-			float length = rightTiming - leftTiming;
+			float length = rightGrip - leftGrip;
 
-			float lengthDist = rightDistance - leftDistance;
 			float locationDist = distanceTraveled - leftDistance;
 
 			if (leftDistance == distanceTraveled) {
-				currentGrip = trackGrip [lockupIndex];
+				currentGrip = trackGrip [gripIndex];
 			} else {
-				float alpha = locationDist / speedIncrement;
+				float alpha = locationDist / distanceIncrement;
 
-				currentGrip = leftTiming + (alpha * length);
+				currentGrip = leftGrip + (alpha * length);
 			}
 
 
