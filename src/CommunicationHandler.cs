@@ -102,8 +102,6 @@ public class CommunicationHandler : MonoBehaviour, IChatClientListener
 		}
     }
 
-	private static Dictionary<string, int> lk;
-
 	//Disconnecting if client quits
 	void OnApplicationQuit()
 	{
@@ -375,7 +373,7 @@ public class CommunicationHandler : MonoBehaviour, IChatClientListener
 		if(FriendStatus != null)
 		{
 			// Only online or playing friends are flagged as able to receive chat.
-			bool receiveChat = (status == ChatUserStatus.Online || status == ChatUserStatus.Playing) ? true : false;
+			bool receiveChat = status == ChatUserStatus.Online || status == ChatUserStatus.Playing;
 			FriendStatus(user, status, receiveChat);
 		}
     }

@@ -347,12 +347,10 @@ public class DataLoggerScreen : MonoBehaviour
     /// </summary>
     double Ni(int n, int i)
     {
-        double ret_val;
         double a = factorial(n);
         double b = factorial(i);
         double c = factorial(n - i);
-        ret_val = a / (b * c);
-        return ret_val;
+        return a / (b * c);
     }
 
     /// <summary>
@@ -361,7 +359,6 @@ public class DataLoggerScreen : MonoBehaviour
     /// </summary>
     double Bernstein(int n, int i, double t)
     {
-        double basis;
         double ti;
         /* Bernstein basis */
         if (t == 0.0 && i == 0)
@@ -383,8 +380,7 @@ public class DataLoggerScreen : MonoBehaviour
             tn_i = System.Math.Pow((1 - t), (n - i));
         }
 
-        basis = Ni(n, i) * ti * tn_i;
-        return basis;
+        return Ni(n, i) * ti * tn_i;
     }
 
     /// <summary>
@@ -400,7 +396,7 @@ public class DataLoggerScreen : MonoBehaviour
         double t = 0.0;
 
         /* Calculate points on curve */
-        step = (double)(1.0 / (cpts - 1));
+        step = 1.0 / (cpts - 1);
 
         for (int i = 0; i != cpts; i++)
         {

@@ -153,7 +153,7 @@ public class FriendsListScreen : MonoBehaviour {
 		// Key.Key is the player id, Key.Value the name, Value the online flag.
 		foreach (KeyValuePair<KeyValuePair<string, string>, bool> friend in GameState.FriendsWithStatus)
 		{
-			GameObject line = (GameObject)Instantiate(friendLine);
+			GameObject line = Instantiate(friendLine);
 			line.transform.parent = this.grid.transform;
 			line.transform.localScale = new Vector3(1, 1, 1);
 			line.transform.localPosition = Vector3.zero;
@@ -313,9 +313,9 @@ public class FriendsListScreen : MonoBehaviour {
 		foreach (KeyValuePair<string, CommunicationPacket> message in chat)
 		{
 			
-			GameObject bubble = (GameObject)Instantiate(this.chatBubble);
+			GameObject bubble = Instantiate(this.chatBubble);
 			// A message counts as sent when its source id matches this player's id.
-			bubble.GetComponent<ChatBubble>().Instantiate(message.Value.Data[0], message.Value.SourcePlayerId == GameState.PlayerId.ToString() ? true : false);
+			bubble.GetComponent<ChatBubble>().Instantiate(message.Value.Data[0], message.Value.SourcePlayerId == GameState.PlayerId.ToString());
 
 			bubble.transform.parent = this.chatConversationPanel.transform;			
 			bubble.transform.localScale = new Vector3(1, 1, 1);			

@@ -35,7 +35,7 @@ public class RaceFilter {
                 cannotHaveFails = Utility.AddToIntArray(item,mustHaveFails);
             }
         }
-        return mustHaveFails.Length > 0 || cannotHaveFails.Length > 0 ? false : true;
+        return !(mustHaveFails.Length > 0 || cannotHaveFails.Length > 0);
     }
 
     /// <summary>

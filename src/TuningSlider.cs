@@ -69,8 +69,7 @@ public class TuningSlider : MonoBehaviour {
         {
             // Inverse of the getter; the value is not clamped here, so the slider's own range
             // bounds it.
-            float val = (value - minRatio) / range;
-            mySlider.value = val;
+            mySlider.value = (value - minRatio) / range;
         }
     }
 }
