@@ -28,9 +28,9 @@ public class LineGauge : MonoBehaviour
 
 		// maxValue must differ from minValue or this divides by zero. Example: min 0, max 200,
 		// value 50 gives 0.25.
-		var valuePercent = ((value) - minValue)/(maxValue - minValue);
-		var positionChange = ((maxPosition - minPosition) * valuePercent) + minPosition;
-		needle.localPosition = new Vector3 (positionChange, needle.localPosition.y, needle.localPosition.z);
+		var valuePercent = (value - minValue)/(maxValue - minValue);
+		var position = ((maxPosition - minPosition) * valuePercent) + minPosition;
+		needle.localPosition = new Vector3 (position, needle.localPosition.y, needle.localPosition.z);
 		this.value = value;
 	}
 }
